@@ -1,0 +1,12 @@
+namespace Decked.Lib.Enums
+{
+    /// <summary>
+    /// Which card pile a card list screen shows.
+    /// </summary>
+    public enum CardListTypes
+    {
+        Graveyard,
+        Full,
+        All,
+    }
+}

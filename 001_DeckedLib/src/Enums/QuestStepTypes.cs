@@ -1,0 +1,12 @@
+namespace Decked.Lib.Enums
+{
+    /// <summary>
+    /// Kinds of quest steps.
+    /// </summary>
+    public enum QuestStepTypes
+    {
+        GetItem,
+        DefeatEnemy,
+        ReachLocation,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Decked.Lib.Enums
+{
+    /// <summary>
+    /// Kinds of screen transitions.
+    /// </summary>
+    public enum TransitionTypes
+    {
+        BattleToTitle,
+        GameOver,
+    }
+}
