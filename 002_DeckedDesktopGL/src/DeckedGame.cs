@@ -140,7 +140,7 @@ namespace Decked.DesktopGL
                 // Rows are 12 pixels apart; level and trinkets start at 132 to leave room for the
                 // UI type rows at 96 to 120.
                 _spriteFont.DrawString(SpriteBatch, string.Format("Game Level: {0}",
-                    GameManager.Get().PlayerData.CurrentRun.GameLevel), new Vector2(1, 132), Color.Black);
+                    GameManager.Get().PlayerData.CurrentGameLevel), new Vector2(1, 132), Color.Black);
                 _spriteFont.DrawString(SpriteBatch, $"Player Trinkets: {String.Join(",", GameManager.Get().Fighter.Trinkets.Select(p => p.Name))}", new Vector2(1, 144), Color.Black);
                 _spriteFont.DrawString(SpriteBatch, $"Player gamemanager Trinkets: {String.Join(",", GameManager.Get().PlayerData.CurrentRun.PlayerTrinkets.Select(p => p.Name))}",
                     new Vector2(1, 156), Color.Black);

@@ -402,6 +402,7 @@ namespace Decked.Lib.Components
                 // The player has no health bar. The non-player branch needs HealthBar assigned
                 // before this call.
                 HealthBar = null;
+                Trinkets = trinkets.ToHashSet();
                 Hand = Singleton<GameManager>.Get().PlayerData.CurrentRun.PlayerHand;
                 // The deck is shuffled before dealing the opening hand.
                 Hand.ShuffleDeck();
@@ -493,11 +494,11 @@ namespace Decked.Lib.Components
             {
                 if (valueLeft > 0)
                 {
-                    Singleton<GameManager>.Get().PlayerData.CurrentRun.CurrentStats.DodgeAccrued += valueLeft;
+                    Singleton<GameManager>.Get().PlayerData.CurrentRun.CurrentStats.HealthHealed += valueLeft;
                 }
                 else
                 {
-                    Singleton<GameManager>.Get().PlayerData.CurrentRun.CurrentStats.DodgeLost += valueLeft;
+                    Singleton<GameManager>.Get().PlayerData.CurrentRun.CurrentStats.HealthLost += valueLeft;
                 }
             }
 

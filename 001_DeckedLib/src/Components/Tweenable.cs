@@ -25,7 +25,7 @@ namespace Decked.Lib.Components
             TweenableType = tweenableType;
 
             // Any other type leaves the tweener empty, so Update then does nothing.
-            if (tweenableType == TweenableTypes.Move)
+            if (tweenableType == TweenableTypes.DamageNumbers)
             {
                 Position = start;
                 _tweener.TweenTo(this, me => me.Position, end, duration).Easing(EasingFunctions.BounceOut);

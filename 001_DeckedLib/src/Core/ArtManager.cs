@@ -57,6 +57,12 @@ namespace Decked.Lib.Core
 
         public Texture2D GetTexture(string name)
         {
+            // The key of a rendered card, such as the stance button's image, gives that card.
+            if (_cardTextures.ContainsKey(name))
+            {
+                return _cardTextures[name];
+            }
+
             // Spaces become hyphens, so "a b" and "a-b" share one cache entry.
             var trimmedName = name.Replace(' ', '-');
             if (!_textures.ContainsKey(trimmedName))

@@ -6,7 +6,6 @@ using Decked.Lib.GameObjects;
 using Decked.Lib.Enums;
 using Decked.Lib.Helpers;
 using Decked.Lib.Misc;
-using Decked.Lib.Sprites;
 using Decked.Lib.Systems;
 using MLEM.Font;
 using MLEM.Formatting;
@@ -246,6 +245,16 @@ namespace Decked.Lib.Core
         public GameTime GetGameTime()
         {
             return _gameTime;
+        }
+
+        public void SaveGame()
+        {
+            GameManager.SavePlayerData();
+        }
+
+        public void LoadGame()
+        {
+            Singleton<GameManager>.Get().LoadPlayerData();
         }
 
         public void StartGame()

@@ -1181,6 +1181,7 @@ namespace Decked.Lib.Core {
         /// </summary>
         public bool CheckForWin() {
             if (GetEnemies(GameManager.Get().Fighter).All(p => p.IsDead)) {
+                _game.CardPlayedManager.GetObserver(ActivationTypes.AtBattleEnd).Activate();
                 GameManager.IncrementWinCount();
                 RemoveVignetteUi();
                 AddVignetteUi(VignetteTypes.Win);

@@ -5,9 +5,9 @@ namespace Decked.Lib.Enums
     /// <summary>
     /// Any card type not listed below counts as not an attack.
     /// </summary>
-    public class CardTypeExtension
+    public static class CardTypeExtension
     {
-        public static Boolean IsAttack(CardTypes cardType)
+        public static Boolean IsAttack(this CardTypes cardType)
         {
             switch (cardType)
             {

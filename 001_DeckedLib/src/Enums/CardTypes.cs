@@ -15,5 +15,9 @@ namespace Decked.Lib.Enums
         Stamina = 8,
         SuperBar = 9,
         Stance = 10,
+        RangedAttack = 11,
+        MeleeAttack = 12,
+        PreparedAttack = 13,
+        TeleportAttack = 14,
     }
 }

@@ -18,4 +18,6 @@ public enum Classifications
     PlayerDodge,
     PlayerBlock,
     CurrentStation,
+    Texture,
+    Text,
 }

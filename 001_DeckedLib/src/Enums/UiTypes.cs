@@ -25,6 +25,7 @@ namespace Decked.Lib.Enums
         Chat,
         Quit,
         GameOver,
-        TravelDenied
+        TravelDenied,
+        ToolTip
     }
 }

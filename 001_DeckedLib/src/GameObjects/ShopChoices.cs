@@ -1,4 +1,3 @@
-using Decked.Lib.Core.Search.Filter;
 using System.Collections.Generic;
 
 namespace Decked.Lib.GameObjects

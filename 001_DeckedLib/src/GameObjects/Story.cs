@@ -23,4 +23,12 @@ namespace Decked.Lib.GameObjects
         public Outcome[] Outcomes { get; set; }
         public ChildStory[] ChildStories { get; set; }
     }
+
+    public class Outcome
+    {
+    }
+
+    public class ChildStory
+    {
+    }
 }

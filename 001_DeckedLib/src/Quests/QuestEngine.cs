@@ -230,7 +230,7 @@ namespace Decked.Lib.Quests
 				case DataPointTypes.PlayerCredits:
 					// The credits rule reads the key named after the data point, so this object
 					// has to expose a property with a matching name.
-					return new {var = fighter.Credits};
+					return new {var = Singleton<GameManager>.Get().PlayerData.CurrentRun.Credits};
 
 				case DataPointTypes.PlayerCards:
 					var playerCards = fighter.Hand.AllCards.Select( p => p.Title );
@@ -287,7 +287,7 @@ namespace Decked.Lib.Quests
 			var fighter = Singleton<GameManager>.Get().Fighter;
 			// The checks are in priority order and the first match wins: low credits, then a small
 			// deck, then few trinkets.
-			if ( fighter.Credits < 50 )
+			if ( Singleton<GameManager>.Get().PlayerData.CurrentRun.Credits < 50 )
 			{
 				questGiver.CurrentQuest.QuestReward = Utility.GetWeightedRandomEnum<QuestRewardTypes>(
 					QuestRewardTypes.Credits, 60 );
@@ -431,7 +431,7 @@ namespace Decked.Lib.Quests
 					var stations = subwayLines.SelectMany( p =>
 							p.Stations.Where( q =>
 								!Singleton<GameManager>.Get().PlayerData.CurrentRun.VisitedStations.Contains(
-									q.Name ) ) )
+									q.RealName ) ) )
 						.ToList();
 					// Only unvisited stations are candidates. An empty list makes the index throw.
 					var station = stations[Utility.GetRandom( 0, stations.Count )];

@@ -482,6 +482,7 @@ internal class RenderSystem : ProcessingSystem {
 
         switch (image.Classification) {
             case Classifications.None:
+            case Classifications.Texture:
                 this._game.SpriteBatch.Draw(
                     this._game.ArtManager.GetTexture(image.Name),
                     spatialDetails.Rectangle,

@@ -4,6 +4,7 @@ using Artemis.Utils;
 using Decked.Lib;
 using Decked.Lib.Components;
 using Decked.Lib.Core;
+using Decked.Lib.Enums;
 
 namespace Decked.Lib.Systems
 {
@@ -32,9 +33,9 @@ namespace Decked.Lib.Systems
 
                 tweened.Update(gameTime);
 
-                // Only X_Position tweens are written back; a tween of any other type still
+                // Only DamageNumbers tweens are written back; a tween of any other type still
                 // advances but leaves the entity where it is.
-                if (tweened.TweenableType == TweenableType.X_Position)
+                if (tweened.TweenableType == TweenableTypes.DamageNumbers)
                 { 
                     spatialDetail.SetPosition(tweened.Position);
                 }

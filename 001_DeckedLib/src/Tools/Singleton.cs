@@ -1,4 +1,4 @@
-namespace Decked.Lib.Tools
+namespace Decked.Lib.Misc
 {
     public class Singleton<T> where T : new()
     {

@@ -1,5 +1,5 @@
 using Artemis.Interface;
-using Decked.Lib.Components;
+using Station = Decked.Lib.Components.Station;
 using Decked.Lib.Enums;
 using Decked.Lib.GameObjects;
 using Decked.Lib.Misc;
@@ -677,12 +677,12 @@ new Vector2(60, 60),
                         OnPressed = (yesButton) =>
                             {
                                 // The new run is created before this UI is torn down and the map
-                                // is opened with isStart true.
+                                // is opened as a new map.
                                 Singleton<GameManager>.Get().CreateNewRun(_decked, character, 0);
                                 SetNone();
                                 _decked.EntityManager.ExpireEntity(_entityId);
                                 _decked.EntityManager.RemoveCharacterSelectUi();
-                                _decked.EntityManager.AddMapUi(isStart: true);
+                                _decked.EntityManager.AddMapUi(newMap: true);
                             },
                             NormalColor = Color.SlateGray
                         }
@@ -920,12 +920,11 @@ new Vector2(60, 60),
 
         void SetShopUi()
         {
-            // Card textures are stored for this exact set before any card image is built. Missing
-            // ones fall back to the card back.
+            // Card textures are stored for this exact set before any card image is built.
             ShopChoices shopChoices = Singleton<GameManager>.Get().GetShopChoices();
 
             // A HashSet removes repeated cards before the textures are stored.
-            _decked.StoreCardTextures(shopChoices.CardsForSale.ToHashSet(), useCardBackIfNotFound: true);
+            _decked.StoreCardTextures(shopChoices.CardsForSale.ToHashSet(), clearCards: true);
 
             Panel playerInfoPanel = new Panel(
                 Anchor.Center,
