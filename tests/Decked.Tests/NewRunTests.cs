@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Decked.Lib.Core;
 using Decked.Lib.Core.CardplayedHandler;
@@ -18,11 +17,11 @@ public class NewRunTests
 {
     /// <summary>
     /// Loads the built game data through a ContentManager, as Decked.InitData does, with the save
-    /// file in a folder of the tests' own, and returns a Decked without a window.
+    /// file in the tests' folder, and returns a Decked without a window.
     /// </summary>
     internal static Lib.Core.Decked LoadGame()
     {
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), $"decked-tests-{Environment.ProcessId}"));
+        GameFixture.UseTestSaveFolder();
         var services = new Microsoft.Xna.Framework.GameServiceContainer();
         services.AddService(typeof(IGraphicsDeviceService), new NoGraphicsDevice());
         var content = new ContentManager(services, "Content");
