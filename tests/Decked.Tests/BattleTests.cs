@@ -1,0 +1,141 @@
+using System.Linq;
+using Coroutine;
+using Decked.Lib.Components;
+using Decked.Lib.Core;
+using Decked.Lib.Enums;
+using Decked.Lib.GameObjects;
+using Xunit;
+
+namespace Decked.Tests;
+
+[Collection("Game")]
+public class BattleTests
+{
+    private readonly GameFixture _fixture;
+
+    public BattleTests(GameFixture fixture)
+    {
+        _fixture = fixture;
+    }
+
+    internal static CardDetail Card(string title)
+    {
+        return GameManager.Get().Data.Cards.Single(p => p.Title == title).GetCardDetail();
+    }
+
+    /// <summary>
+    /// Starts a run and a grunt battle as a Grunt station does, and lets the versus screen pass.
+    /// </summary>
+    internal static Fighter StartBattle(GameFixture fixture, PlayerTypes playerType)
+    {
+        var decked = fixture.Game.Decked;
+        // A battle left by an earlier test is played out and removed first.
+        for (var i = 0; i < 10; i++)
+        {
+            CoroutineHandler.Tick(60);
+        }
+
+        decked.EntityManager.RemoveBattleUi();
+        GameManager.Get().PlayerData.PreferenceData.FastBattleMode = false;
+        GameManager.Get().CreateNewRun(decked, playerType);
+        decked.EntityManager.StartBattle();
+        for (var i = 0; i < 4; i++)
+        {
+            CoroutineHandler.Tick(1.5);
+            fixture.RunFrames(1);
+        }
+
+        Assert.True(GameManager.Get().PlayerData.CurrentRun.IsInBattle);
+        return GameManager.Get().Fighter;
+    }
+
+    /// <summary>
+    /// The newest live Button component with that text or image.
+    /// </summary>
+    internal Button Button(string textOrImage)
+    {
+        return _fixture.Game.Decked.World.EntityManager.ActiveEntities
+            .Select(p => p.GetComponent<Button>())
+            .Last(p => p != null && (p.ButtonText == textOrImage || p.ButtonImage == textOrImage));
+    }
+
+    /// <summary>
+    /// Lets the stat changes, which wait 0.8 seconds, take effect.
+    /// </summary>
+    private void Resolve()
+    {
+        CoroutineHandler.Tick(1);
+        _fixture.RunFrames(1);
+    }
+
+    [Fact]
+    public void BattleDealsFiveCardsAndAnAttackHitsTheEnemy()
+    {
+        var player = StartBattle(_fixture, PlayerTypes.Punk);
+        var enemy = _fixture.Game.Decked.EntityManager.GetEnemies(player).First();
+        var jab = Card("Jab");
+
+        player.TakeTurn(enemy, jab);
+        Resolve();
+
+        Assert.Equal(5, _fixture.Game.Decked.World.EntityManager.ActiveEntities.Count(p => p.HasComponent<CardDetail>()));
+        Assert.Equal(enemy.MaxHealth - 3, enemy.CurrentHealth);
+        Assert.Equal(player.MaxStamina - jab.StaminaCost, player.CurrentStamina);
+        Assert.Contains(jab, player.Hand.Graveyard);
+        // Punk's Lucky Coin runs its "card" script on every played card.
+        Assert.Equal(1, player.SuperBar);
+    }
+
+    [Fact]
+    public void BlockAndDodgeCardsRaiseThePlayersValuesAndADodgeTakesTheHit()
+    {
+        var player = StartBattle(_fixture, PlayerTypes.Punk);
+
+        player.TakeTurn(player, Card("Guard"));
+        player.TakeTurn(player, Card("Sidestep"));
+        Resolve();
+
+        Assert.Equal(4, player.Block);
+        Assert.Equal(1, player.Dodge);
+        player.ChangeHealth(-6);
+        Assert.Equal(0, player.Dodge);
+        Assert.True(player.CurrentHealth > player.MaxHealth - 6);
+    }
+
+    [Fact]
+    public void StanceCardRunsItsScriptAndLeavingTheStanceEndsIt()
+    {
+        var player = StartBattle(_fixture, PlayerTypes.Brawler);
+        var stance = Card("Tiger Stance");
+
+        player.TakeTurn(player, stance);
+        Resolve();
+
+        Assert.Equal(stance, player.CurrentStance);
+        Assert.Contains(player.CurrentEffects, p => p.Name == "Tiger Stance" && p.EffectType == EffectTypes.Strength);
+        Button("card_Tiger_Stance_playable").ButtonAction();
+        Assert.Null(player.CurrentStance);
+        Assert.DoesNotContain(player.CurrentEffects, p => p.Name == "Tiger Stance");
+        Assert.Equal(stance, player.Hand.CardsInDeck.Peek());
+    }
+
+    [Fact]
+    public void EndTurnRunsTheEnemyPhaseAndStartsTheNextRound()
+    {
+        var player = StartBattle(_fixture, PlayerTypes.Cyborg);
+        var decked = _fixture.Game.Decked;
+        player.CurrentStamina = 0;
+
+        Button("End Turn").ButtonAction();
+        for (var i = 0; i < 10; i++)
+        {
+            CoroutineHandler.Tick(1);
+            _fixture.RunFrames(1);
+        }
+
+        Assert.All(decked.EntityManager.GetEnemies(player), p => Assert.Single(p.Hand.Graveyard));
+        Assert.Equal(player.MaxStamina, player.CurrentStamina);
+        Assert.Equal(8, decked.World.EntityManager.ActiveEntities.Count(p => p.HasComponent<CardDetail>()));
+        Assert.Equal(UiTypes.Battle, decked.EntityManager.UiType);
+    }
+}
