@@ -1,0 +1,79 @@
+using System.Linq;
+using Coroutine;
+using Decked.Lib.Core;
+using Decked.Lib.Enums;
+using Decked.Lib.GameObjects;
+using Xunit;
+
+namespace Decked.Tests;
+
+[Collection("Game")]
+public class BattleEndTests
+{
+    private readonly GameFixture _fixture;
+
+    public BattleEndTests(GameFixture fixture)
+    {
+        _fixture = fixture;
+    }
+
+    private void Resolve()
+    {
+        CoroutineHandler.Tick(1);
+        _fixture.RunFrames(1);
+        CoroutineHandler.Tick(1);
+        _fixture.RunFrames(1);
+    }
+
+    [Fact]
+    public void WonBattleCountsTheWinAndFiresAtBattleEndActions()
+    {
+        var player = BattleTests.StartBattle(_fixture, PlayerTypes.Cyborg);
+        var decked = _fixture.Game.Decked;
+        var wins = GameManager.Get().PlayerData.NumberOfWins;
+        decked.EntityManager.GetEnemies(player).ForEach(p => p.CurrentHealth = 1);
+
+        // Cool Down gives 2 super when the battle ends.
+        player.TakeTurn(player, BattleTests.Card("Cool Down"));
+        Resolve();
+        Assert.Equal(0, player.SuperBar);
+        player.TakeTurn(null, BattleTests.Card("Sweep"));
+        Resolve();
+
+        Assert.True(GameManager.Get().PlayerData.NumberOfWins > wins);
+        Assert.Equal(UiTypes.BattleSuccess, decked.EntityManager.UiType);
+        Assert.Equal(2, player.SuperBar);
+    }
+
+    [Fact]
+    public void LostBattleCountsTheLoss()
+    {
+        var player = BattleTests.StartBattle(_fixture, PlayerTypes.Brawler);
+        var decked = _fixture.Game.Decked;
+        var loses = GameManager.Get().PlayerData.NumberOfLoses;
+
+        CoroutineHandler.Start(decked.EntityManager.ChangeStat(-player.MaxHealth, EffectTypes.Attack, player));
+        Resolve();
+
+        Assert.True(player.IsDead);
+        Assert.True(GameManager.Get().PlayerData.NumberOfLoses > loses);
+        Assert.Equal(UiTypes.BattleFailure, decked.EntityManager.UiType);
+    }
+
+    [Fact]
+    public void EndRunAddsTheRunsStatisticsToTheTotals()
+    {
+        var playerData = new PlayerData();
+        playerData.Stats.CardsPlayed = 4;
+        playerData.CurrentRun.RunStarted = true;
+        playerData.CurrentRun.CurrentStats = new Statistics { CardsPlayed = 3, DamageDealt = 7, HealthLost = -5, TotalStationsVisited = 2 };
+
+        playerData.EndRun();
+
+        Assert.False(playerData.CurrentRun.RunStarted);
+        Assert.Equal(7, playerData.Stats.CardsPlayed);
+        Assert.Equal(7, playerData.Stats.DamageDealt);
+        Assert.Equal(-5, playerData.Stats.HealthLost);
+        Assert.Equal(2, playerData.Stats.TotalStationsVisited);
+    }
+}
