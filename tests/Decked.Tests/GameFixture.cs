@@ -1,6 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using Decked.DesktopGL;
+using Decked.Lib.Core.UserInterface;
+using Decked.Lib.Enums;
+using MLEM.Ui.Elements;
 using Xunit;
 
 namespace Decked.Tests;
@@ -31,6 +37,23 @@ public sealed class GameFixture : IDisposable
         {
             Game.RunOneFrame();
         }
+    }
+
+    /// <summary>
+    /// The elements of the newest live screen of that type, found through its root panel.
+    /// </summary>
+    public List<T> Elements<T>(UiTypes uiType) where T : Element
+    {
+        var ui = Game.Decked.World.EntityManager.ActiveEntities
+            .Select(p => p.GetComponent<Ui>())
+            .Last(p => p != null && p.UiType == uiType);
+        var root = (Element)typeof(Ui).GetField("_root", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ui);
+        return Descendants(root).OfType<T>().ToList();
+    }
+
+    private static IEnumerable<Element> Descendants(Element element)
+    {
+        return element.GetChildren().SelectMany(p => Descendants(p).Prepend(p));
     }
 
     public void Dispose()

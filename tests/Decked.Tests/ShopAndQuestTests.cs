@@ -1,0 +1,68 @@
+using System.Linq;
+using Decked.Lib.Core;
+using Decked.Lib.Enums;
+using Decked.Lib.Misc;
+using Decked.Lib.Quests;
+using MLEM.Ui.Elements;
+using Xunit;
+
+namespace Decked.Tests;
+
+[Collection("Game")]
+public class ShopAndQuestTests
+{
+    private readonly GameFixture _fixture;
+
+    public ShopAndQuestTests(GameFixture fixture)
+    {
+        _fixture = fixture;
+    }
+
+    private static int Owned()
+    {
+        var run = GameManager.Get().PlayerData.CurrentRun;
+        return run.PlayerHand.AllCards.Count + run.PlayerTrinkets.Count;
+    }
+
+    [Fact]
+    public void BuyingTakesThePriceAndAddsTheItemOnlyWhenTheCreditsCoverIt()
+    {
+        var decked = _fixture.Game.Decked;
+        GameManager.Get().CreateNewRun(decked, PlayerTypes.Brawler);
+        decked.EntityManager.AddShopUi();
+        var run = GameManager.Get().PlayerData.CurrentRun;
+        var buttons = _fixture.Elements<Button>(UiTypes.Shop).Where(p => p.Text?.Text == "Buy").ToList();
+        var owned = Owned();
+
+        run.Credits = 0;
+        buttons.ForEach(p => p.OnPressed(p));
+        Assert.Equal(0, run.Credits);
+        Assert.Equal(owned, Owned());
+        Assert.All(buttons, p => Assert.Equal("Can't", p.Text.Text));
+
+        run.Credits = 1000;
+        buttons[0].OnPressed(buttons[0]);
+        Assert.True(run.Credits < 1000);
+        Assert.Equal(owned + 1, Owned());
+        Assert.Equal("Sold!", buttons[0].Text.Text);
+        Assert.True(buttons[0].IsDisabled);
+    }
+
+    [Fact]
+    public void GeneratedQuestHasStepsAndARewardAtItsStation()
+    {
+        var decked = _fixture.Game.Decked;
+        GameManager.Get().CreateNewRun(decked, PlayerTypes.Cyborg);
+        decked.EntityManager.AddMapUi(true);
+        var station = GameManager.Get().PlayerData.CurrentRun.Map.GetAllStations().First();
+        GameManager.Get().AddQuestGiver(new QuestGiver { StationName = station.RealName, Name = "Pablo" });
+
+        var quest = Singleton<QuestEngine>.Get().GenerateQuest("Pablo");
+
+        Assert.Equal(station.RealName, quest.StationName);
+        Assert.NotEmpty(quest.QuestSteps);
+        Assert.All(quest.QuestSteps, p => Assert.False(string.IsNullOrEmpty(p.StepGoal)));
+        Assert.False(string.IsNullOrEmpty(quest.QuestRewardValue));
+        Assert.False(string.IsNullOrEmpty(quest.QuestName));
+    }
+}
