@@ -138,16 +138,73 @@ namespace MLEM.Ui.Elements
         {
             Rectangle area = ChildArea;
             Element previous = null, flowPrevious = null;
-            foreach (Element child in _children)
+            for (int i = 0; i < _children.Count; i++)
             {
+                Element child = _children[i];
+                if (child.IsInCentreRow)
+                {
+                    // A run of centre-row siblings, with only vertical spaces between them, is one column.
+                    int last = i;
+                    for (int j = i + 1; j < _children.Count && (_children[j].IsInCentreRow || _children[j] is VerticalSpace); j++)
+                        last = _children[j].IsInCentreRow ? j : last;
+                    LayoutColumn(area, i, last, previous != null && previous._anchor >= Anchor.AutoLeft ? previous.DisplayArea.Bottom : null);
+                    previous = _children[last];
+                    flowPrevious = _children.Skip(i).Take(last - i + 1).MaxBy(e => e.DisplayArea.Bottom);
+                    i = last;
+                    continue;
+                }
                 child.Layout(area, flowPrevious, previous);
                 previous = child;
                 // Vertical lists flow below top-anchored and flowing siblings only; elements pinned
-                // to the centre or bottom stand outside the flow.
+                // to the bottom stand outside the flow.
                 if (child._anchor >= Anchor.AutoLeft || child._anchor <= Anchor.TopRight)
                     flowPrevious = child;
             }
         }
+
+        /// <summary>
+        /// Stacks the children first to last (centre-row elements and vertical spaces) as rows:
+        /// a vertical space ends a row, and siblings with none between them share one. The column
+        /// starts at <paramref name="top"/> (right below a list it continues) or is centred vertically.
+        /// </summary>
+        void LayoutColumn(Rectangle area, int first, int last, int? top)
+        {
+            var rows = new List<(int Gap, List<Element> Members)>();
+            int gap = 0;
+            for (int i = first; i <= last; i++)
+            {
+                Element child = _children[i];
+                child.Layout(area, null, null);
+                if (child is VerticalSpace)
+                {
+                    gap += child.DisplayArea.Height;
+                    continue;
+                }
+                if (gap > 0 || rows.Count == 0)
+                    rows.Add((gap, new List<Element>()));
+                rows[^1].Members.Add(child);
+                gap = 0;
+            }
+            int y = top ?? area.Center.Y - rows.Sum(r => r.Gap + r.Members.Max(e => e.DisplayArea.Height)) / 2;
+            foreach ((int rowGap, List<Element> members) in rows)
+            {
+                int height = members.Max(e => e.DisplayArea.Height);
+                y += rowGap;
+                // Each member was placed centred on the parent's middle; move it to the row's middle.
+                foreach (Element member in members)
+                    member.Move(y + height / 2 - area.Center.Y);
+                y += height;
+            }
+        }
+
+        void Move(int down)
+        {
+            DisplayArea = new Rectangle(DisplayArea.X, DisplayArea.Y + down, DisplayArea.Width, DisplayArea.Height);
+            foreach (Element child in _children)
+                child.Move(down);
+        }
+
+        bool IsInCentreRow => _anchor >= Anchor.CenterLeft && _anchor <= Anchor.CenterRight;
 
         void Place(Rectangle parent, Vector2 size, Element flowPrevious, Element previous)
         {
@@ -428,7 +485,7 @@ namespace MLEM.Ui.Elements
             Texture = Texture.OrDefault(style.ButtonTexture);
             HoveredTexture = HoveredTexture.OrDefault(style.ButtonHoveredTexture);
             NormalColor = NormalColor.OrDefault(Color.White);
-            HoveredColor = HoveredColor.OrDefault(Color.White);
+            HoveredColor = HoveredColor.OrDefault(Color.LightGray);
             DisabledColor = DisabledColor.OrDefault(Color.Gray);
         }
 
@@ -503,7 +560,7 @@ namespace MLEM.Ui.Elements
         }
     }
 
-    /// <summary>A texture region stretched over the element.</summary>
+    /// <summary>A texture region drawn as large as fits in the element, keeping its aspect ratio, centred.</summary>
     public class Image : Element
     {
         public StyleProp<Color> Color;
@@ -518,8 +575,13 @@ namespace MLEM.Ui.Elements
 
         public override void Draw(GameTime time, SpriteBatch batch, float alpha, SpriteBatchContext context)
         {
-            if (_region?.Texture != null)
-                batch.Draw(_region.Texture, DisplayArea, _region.Area, Color * alpha, 0, Vector2.Zero, ImageEffects, 0);
+            if (_region?.Texture != null && _region.Area.Width > 0 && _region.Area.Height > 0)
+            {
+                float fit = Math.Min(DisplayArea.Width / (float)_region.Area.Width, DisplayArea.Height / (float)_region.Area.Height);
+                int width = (int)MathF.Round(_region.Area.Width * fit), height = (int)MathF.Round(_region.Area.Height * fit);
+                var target = new Rectangle(DisplayArea.Center.X - width / 2, DisplayArea.Center.Y - height / 2, width, height);
+                batch.Draw(_region.Texture, target, _region.Area, Color * alpha, 0, Vector2.Zero, ImageEffects, 0);
+            }
             base.Draw(time, batch, alpha, context);
         }
     }

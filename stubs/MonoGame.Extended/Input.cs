@@ -1,5 +1,6 @@
 // Stand-in for MonoGame.Extended (MonoGame.Extended.Input): written from Decked's calls only; see README.md.
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -12,46 +13,69 @@ namespace MonoGame.Extended.Input
     }
 
     /// <summary>
-    /// Tells when a device's reads belong to a new frame, so every GetState() in one frame
-    /// returns the same snapshot and edges compare against the previous frame only.
+    /// One device's states over the frames of the running Game. A frame is the game time that one
+    /// Update or Draw covers: an Update one step, a Draw every step since the last Draw (a slow
+    /// fixed-step game runs several Updates per Draw). The first read in a frame reads the device;
+    /// every read in it returns that state beside the state at the frame's start, so a press shows
+    /// as an edge in one Update and in the Draw after it. Without a running Game every read is new.
     /// </summary>
-    internal static class InputFrame
+    internal class InputHistory<TState> where TState : struct
     {
-        // A frame is one update of the running Game, its Draw included; MonoGame keeps the game and its update clock private, hence reflection.
+        // MonoGame keeps the running game and its clock private, hence reflection.
         private static readonly PropertyInfo RunningGame = typeof(Game).GetProperty("Instance", BindingFlags.NonPublic | BindingFlags.Static)
             ?? throw new MissingMemberException(nameof(Game), "Instance");
-        private static readonly FieldInfo UpdateClock = typeof(Game).GetField("_gameTime", BindingFlags.NonPublic | BindingFlags.Instance)
+        private static readonly FieldInfo GameClock = typeof(Game).GetField("_gameTime", BindingFlags.NonPublic | BindingFlags.Instance)
             ?? throw new MissingMemberException(nameof(Game), "_gameTime");
 
-        /// <summary>True on a device's first read in a frame; every read is new when no Game runs.</summary>
-        internal static bool IsNew(ref TimeSpan? lastFrame)
+        private readonly Func<TState> _read;
+        private readonly List<(TimeSpan Time, TState State)> _reads = new List<(TimeSpan, TState)>();
+        private (TimeSpan Total, TimeSpan Elapsed)? _frame;
+        private TState _current, _previous;
+
+        internal InputHistory(Func<TState> read)
+        {
+            _read = read;
+        }
+
+        internal (TState Current, TState Previous) Read()
         {
             var game = (Game)RunningGame.GetValue(null);
-            TimeSpan? frame = game == null ? null : ((GameTime)UpdateClock.GetValue(game)).TotalGameTime;
-            bool isNew = frame == null || frame != lastFrame;
-            lastFrame = frame;
-            return isNew;
+            var clock = game == null ? null : (GameTime)GameClock.GetValue(game);
+            if (clock == null)
+            {
+                _frame = null;
+                (_previous, _current) = (_current, _read());
+                return (_current, _previous);
+            }
+
+            var frame = (clock.TotalGameTime, clock.ElapsedGameTime);
+            if (frame != _frame)
+            {
+                // A Draw reaches back at most MaxElapsedTime; later reads belong to an earlier game.
+                _frame = frame;
+                _reads.RemoveAll(r => r.Time > frame.TotalGameTime || r.Time < frame.TotalGameTime - game.MaxElapsedTime);
+                int atStart = _reads.FindLastIndex(r => r.Time <= frame.TotalGameTime - frame.ElapsedGameTime);
+                _previous = atStart < 0 ? default : _reads[atStart].State;
+                _current = _read();
+                _reads.Add((frame.TotalGameTime, _current));
+            }
+
+            return (_current, _previous);
         }
     }
 
     public static class KeyboardExtended
     {
-        private static KeyboardState _previous, _current;
-        private static TimeSpan? _lastFrame;
+        private static readonly InputHistory<KeyboardState> History = new InputHistory<KeyboardState>(Keyboard.GetState);
 
         public static KeyboardStateExtended GetState()
         {
-            if (InputFrame.IsNew(ref _lastFrame))
-            {
-                _previous = _current;
-                _current = Keyboard.GetState();
-            }
-
-            return new KeyboardStateExtended(_current, _previous);
+            var (current, previous) = History.Read();
+            return new KeyboardStateExtended(current, previous);
         }
     }
 
-    /// <summary>This frame's keyboard state beside the previous frame's.</summary>
+    /// <summary>The frame's keyboard state beside its state at the frame's start.</summary>
     public readonly struct KeyboardStateExtended
     {
         private readonly KeyboardState _current, _previous;
@@ -70,22 +94,16 @@ namespace MonoGame.Extended.Input
 
     public static class MouseExtended
     {
-        private static MouseState _previous, _current;
-        private static TimeSpan? _lastFrame;
+        private static readonly InputHistory<MouseState> History = new InputHistory<MouseState>(Mouse.GetState);
 
         public static MouseStateExtended GetState()
         {
-            if (InputFrame.IsNew(ref _lastFrame))
-            {
-                _previous = _current;
-                _current = Mouse.GetState();
-            }
-
-            return new MouseStateExtended(_current, _previous);
+            var (current, previous) = History.Read();
+            return new MouseStateExtended(current, previous);
         }
     }
 
-    /// <summary>This frame's mouse state beside the previous frame's.</summary>
+    /// <summary>The frame's mouse state beside its state at the frame's start.</summary>
     public readonly struct MouseStateExtended
     {
         private readonly MouseState _current, _previous;
@@ -105,7 +123,7 @@ namespace MonoGame.Extended.Input
 
         public bool IsButtonDown(MouseButton button) => Button(_current, button) == ButtonState.Pressed;
 
-        /// <summary>True only in the frame the button was released: down last frame, up now.</summary>
+        /// <summary>True only in the frame the button was released: down at its start, up now.</summary>
         public bool WasButtonJustUp(MouseButton button)
         {
             return Button(_previous, button) == ButtonState.Pressed && Button(_current, button) == ButtonState.Released;

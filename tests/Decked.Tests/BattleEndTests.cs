@@ -15,6 +15,7 @@ public class BattleEndTests
     public BattleEndTests(GameFixture fixture)
     {
         _fixture = fixture;
+        _fixture.Reset();
     }
 
     private void Resolve()

@@ -16,6 +16,7 @@ public class BattleTests
     public BattleTests(GameFixture fixture)
     {
         _fixture = fixture;
+        _fixture.Reset();
     }
 
     internal static CardDetail Card(string title)
@@ -29,13 +30,6 @@ public class BattleTests
     internal static Fighter StartBattle(GameFixture fixture, PlayerTypes playerType)
     {
         var decked = fixture.Game.Decked;
-        // A battle left by an earlier test is played out and removed first.
-        for (var i = 0; i < 10; i++)
-        {
-            CoroutineHandler.Tick(60);
-        }
-
-        decked.EntityManager.RemoveBattleUi();
         GameManager.Get().PlayerData.PreferenceData.FastBattleMode = false;
         GameManager.Get().CreateNewRun(decked, playerType);
         decked.EntityManager.StartBattle();

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Coroutine;
 using Decked.DesktopGL;
 using Decked.Lib.Core.UserInterface;
 using Decked.Lib.Enums;
@@ -19,16 +20,37 @@ public sealed class GameFixture : IDisposable
 {
     public DeckedGame Game { get; }
 
+    /// <summary>
+    /// The screen the game shows after its first frames.
+    /// </summary>
+    public UiTypes StartScreen { get; }
+
     public GameFixture()
     {
         UseTestSaveFolder();
         Game = new DeckedGame();
-        RunFrames(5);
+        RunFrames(15);
+        StartScreen = Game.Decked.EntityManager.UiType;
     }
 
     internal static void UseTestSaveFolder()
     {
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), $"decked-tests-{Environment.ProcessId}"));
+    }
+
+    /// <summary>
+    /// Plays out whatever an earlier test left running, such as an enemy phase or a fade, and
+    /// removes a battle it left.
+    /// </summary>
+    public void Reset()
+    {
+        for (var i = 0; i < 10; i++)
+        {
+            CoroutineHandler.Tick(60);
+        }
+
+        Game.Decked.EntityManager.RemoveBattleUi();
+        RunFrames(1);
     }
 
     public void RunFrames(int count)

@@ -14,6 +14,7 @@ public class MapTests
     public MapTests(GameFixture fixture)
     {
         _fixture = fixture;
+        _fixture.Reset();
     }
 
     [Fact]

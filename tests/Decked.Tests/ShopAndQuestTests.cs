@@ -16,6 +16,7 @@ public class ShopAndQuestTests
     public ShopAndQuestTests(GameFixture fixture)
     {
         _fixture = fixture;
+        _fixture.Reset();
     }
 
     private static int Owned()

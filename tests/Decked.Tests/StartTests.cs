@@ -16,8 +16,6 @@ public class StartTests
     [Fact]
     public void GameStartsOnTheTitleScreen()
     {
-        _fixture.RunFrames(10);
-
-        Assert.Equal(UiTypes.Title, _fixture.Game.Decked.EntityManager.UiType);
+        Assert.Equal(UiTypes.Title, _fixture.StartScreen);
     }
 }

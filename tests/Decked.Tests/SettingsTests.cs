@@ -1,0 +1,69 @@
+using System.IO;
+using System.Linq;
+using Decked.Lib.Core;
+using Decked.Lib.Core.UserInterface;
+using Decked.Lib.Enums;
+using MLEM.Ui.Elements;
+using Newtonsoft.Json;
+using Xunit;
+
+namespace Decked.Tests;
+
+[Collection("Game")]
+public class SettingsTests
+{
+    private readonly GameFixture _fixture;
+
+    public SettingsTests(GameFixture fixture)
+    {
+        _fixture = fixture;
+        _fixture.Reset();
+    }
+
+    private static void Press(Element element)
+    {
+        element.OnPressed(element);
+    }
+
+    [Fact]
+    public void SettingsChangedOnTheSettingsScreenSurviveSavingAndLoading()
+    {
+        var decked = _fixture.Game.Decked;
+        var preferences = GameManager.Get().PlayerData.PreferenceData;
+        var izumi = preferences.IzumiMode;
+        var fast = preferences.FastBattleMode;
+        preferences.SoundVolume = 50;
+        decked.EntityManager.AddSettingsUi();
+        var checkboxes = _fixture.Elements<Checkbox>(UiTypes.Settings);
+        var buttons = _fixture.Elements<Button>(UiTypes.Settings);
+
+        checkboxes.ForEach(Press);
+        Press(buttons.First(p => p.Text?.Text == ">"));
+        Press(buttons.OfType<DeckedButton>().Single());
+        GameManager.Get().LoadPlayerData();
+
+        preferences = GameManager.Get().PlayerData.PreferenceData;
+        Assert.Equal(!izumi, preferences.IzumiMode);
+        Assert.Equal(!fast, preferences.FastBattleMode);
+        Assert.Equal(60, preferences.SoundVolume);
+    }
+
+    [Fact]
+    public void ClearingUserDataWritesAFreshSave()
+    {
+        var decked = _fixture.Game.Decked;
+        GameManager.Get().CreateNewRun(decked, PlayerTypes.Punk);
+        GameManager.Get().PlayerData.NumberOfWins = 3;
+        GameManager.SavePlayerData();
+        decked.EntityManager.AddSettingsUi();
+
+        Press(_fixture.Elements<Button>(UiTypes.Settings).Single(p => p.Text?.Text == "Clear UserData."));
+        Press(_fixture.Elements<Button>(UiTypes.Settings).Single(p => p.Text?.Text == "Really clear UserData?"));
+
+        var path = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "decked", "save.json");
+        var saved = JsonConvert.DeserializeObject<PlayerData>(File.ReadAllText(path));
+        Assert.Equal(0, saved.NumberOfWins);
+        Assert.False(saved.CurrentRun.RunStarted);
+        Assert.Equal(3, saved.UnlockedPlayerTypes.Count);
+    }
+}
