@@ -164,7 +164,8 @@ namespace MLEM.Ui.Elements
 
         /// <summary>
         /// Stacks the children first to last (centre-row elements and vertical spaces) as rows:
-        /// a vertical space ends a row, and siblings with none between them share one. The column
+        /// a vertical space, or a sibling anchored like one already in the row, starts a new row,
+        /// and other siblings share one. The column
         /// starts at <paramref name="top"/> (right below a list it continues) or is centred vertically.
         /// </summary>
         void LayoutColumn(Rectangle area, int first, int last, int? top)
@@ -180,7 +181,7 @@ namespace MLEM.Ui.Elements
                     gap += child.DisplayArea.Height;
                     continue;
                 }
-                if (gap > 0 || rows.Count == 0)
+                if (gap > 0 || rows.Count == 0 || rows[^1].Members.Any(e => e._anchor == child._anchor))
                     rows.Add((gap, new List<Element>()));
                 rows[^1].Members.Add(child);
                 gap = 0;

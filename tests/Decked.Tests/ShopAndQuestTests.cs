@@ -61,8 +61,9 @@ public class ShopAndQuestTests
         var quest = Singleton<QuestEngine>.Get().GenerateQuest("Pablo");
 
         Assert.Equal(station.RealName, quest.StationName);
-        Assert.NotEmpty(quest.QuestSteps);
-        Assert.All(quest.QuestSteps, p => Assert.False(string.IsNullOrEmpty(p.StepGoal)));
+        // One random step, then the return to the giver's station.
+        Assert.Equal(2, quest.QuestSteps.Count);
+        Assert.Equal(station.RealName, quest.QuestSteps.Last().StepGoal);
         Assert.False(string.IsNullOrEmpty(quest.QuestRewardValue));
         Assert.False(string.IsNullOrEmpty(quest.QuestName));
     }

@@ -1303,7 +1303,7 @@ new Vector2(60, 60),
                 
                 int randomCard = Utility.GetRandom(0, cardChoices.Count);
                 cards.Add(cardChoices[randomCard]);
-                panel.AddChild(new Button(i==0? Anchor.CenterLeft:Anchor.CenterRight, new Vector2(168, 244), "", null)
+                panel.AddChild(new Button(i==0? Anchor.CenterLeft: i==1? Anchor.Center: Anchor.CenterRight, new Vector2(168, 244), "", null)
                 {
                     OnPressed = (element) => 
                     {
