@@ -141,12 +141,13 @@ namespace MLEM.Ui.Elements
             for (int i = 0; i < _children.Count; i++)
             {
                 Element child = _children[i];
-                if (child.IsInCentreRow)
+                int last = i;
+                for (int j = i + 1; child.IsInCentreRow && j < _children.Count && (_children[j].IsInCentreRow || _children[j] is VerticalSpace); j++)
+                    last = _children[j].IsInCentreRow ? j : last;
+                // A run of centre-row siblings with vertical spaces between them is one column;
+                // without any, they overlay each other.
+                if (child.IsInCentreRow && _children.Skip(i).Take(last - i + 1).Any(c => c is VerticalSpace))
                 {
-                    // A run of centre-row siblings, with only vertical spaces between them, is one column.
-                    int last = i;
-                    for (int j = i + 1; j < _children.Count && (_children[j].IsInCentreRow || _children[j] is VerticalSpace); j++)
-                        last = _children[j].IsInCentreRow ? j : last;
                     LayoutColumn(area, i, last, previous != null && previous._anchor >= Anchor.AutoLeft ? previous.DisplayArea.Bottom : null);
                     previous = _children[last];
                     flowPrevious = _children.Skip(i).Take(last - i + 1).MaxBy(e => e.DisplayArea.Bottom);
@@ -278,7 +279,7 @@ namespace MLEM.Ui.Elements
     /// <summary>The scroll position of a scrolling <see cref="Panel"/>.</summary>
     public class ScrollBar
     {
-        /// <summary>Pixels scrolled; may be set past <see cref="MaxValue"/>, which moves the content further up.</summary>
+        /// <summary>Pixels scrolled; may be set past <see cref="MaxValue"/>, but the content moves no further than that.</summary>
         public float CurrentValue;
         /// <summary>How far the content reaches below the panel, in pixels.</summary>
         public float MaxValue { get; internal set; }
@@ -319,11 +320,13 @@ namespace MLEM.Ui.Elements
                 if (Scrolls)
                 {
                     area.Width -= ScrollBarWidth;
-                    area.Y -= (int)ScrollBar.CurrentValue;
+                    area.Y -= Scrolled;
                 }
                 return area;
             }
         }
+
+        int Scrolled => (int)Math.Min(ScrollBar.CurrentValue, ScrollBar.MaxValue);
 
         /// <summary>The visible part of the child area, which scrolling content is clipped to.</summary>
         internal Rectangle ClipArea
@@ -331,7 +334,7 @@ namespace MLEM.Ui.Elements
             get
             {
                 Rectangle area = ChildArea;
-                area.Y += (int)ScrollBar.CurrentValue;
+                area.Y += Scrolled;
                 return area;
             }
         }

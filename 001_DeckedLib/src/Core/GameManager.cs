@@ -20,7 +20,7 @@ public sealed class GameManager : Singleton<GameManager>
     /// Saves live under the user's local application data folder, in a "decked" subfolder.
     /// </summary>
     private static readonly string dataDirectory = Path.Combine(
-        System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "decked");
+        System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData, System.Environment.SpecialFolderOption.Create), "decked");
     private static readonly string dataPath = Path.Combine(dataDirectory, "save.json");
     private static readonly int _baseSubwayTravelPrice = 10;
 
