@@ -49,6 +49,27 @@ public class SettingsTests
     }
 
     [Fact]
+    public void SavedRunComesBackWithItsMapAndDeck()
+    {
+        var decked = _fixture.Game.Decked;
+        GameManager.Get().CreateNewRun(decked, PlayerTypes.Brawler);
+        decked.EntityManager.AddMapUi(true);
+        var run = GameManager.Get().PlayerData.CurrentRun;
+        var stations = run.Map.GetAllStations().Select(p => p.RealName).ToList();
+        var deck = run.PlayerHand.AllCards.ToList();
+
+        decked.SaveGame();
+        decked.LoadGame();
+
+        run = GameManager.Get().PlayerData.CurrentRun;
+        Assert.True(run.RunStarted);
+        Assert.Equal(stations, run.Map.GetAllStations().Select(p => p.RealName));
+        Assert.Equal(run.Map.Width, run.Map.Tiles.GetLength(0));
+        Assert.Equal(deck, run.PlayerHand.AllCards);
+        Assert.Equal(deck[0].CardColor, run.PlayerHand.AllCards[0].CardColor);
+    }
+
+    [Fact]
     public void ClearingUserDataWritesAFreshSave()
     {
         var decked = _fixture.Game.Decked;
