@@ -1,4 +1,5 @@
 using System.IO;
+using Coroutine;
 using System.Linq;
 using Decked.Lib.Core;
 using Decked.Lib.Core.UserInterface;
@@ -76,6 +77,9 @@ public class SettingsTests
         GameManager.Get().CreateNewRun(decked, PlayerTypes.Punk);
         GameManager.Get().PlayerData.NumberOfWins = 3;
         GameManager.SavePlayerData();
+        decked.EntityManager.StartTitle();
+        CoroutineHandler.Tick(2);
+        CoroutineHandler.Tick(2);
         decked.EntityManager.AddSettingsUi();
 
         Press(_fixture.Elements<Button>(UiTypes.Settings).Single(p => p.Text?.Text == "Clear UserData."));
@@ -86,5 +90,13 @@ public class SettingsTests
         Assert.Equal(0, saved.NumberOfWins);
         Assert.False(saved.CurrentRun.RunStarted);
         Assert.Equal(3, saved.UnlockedPlayerTypes.Count);
+        // The title comes back once, even when the settings were opened over it.
+        for (var i = 0; i < 3; i++)
+        {
+            CoroutineHandler.Tick(2);
+            _fixture.RunFrames(2);
+        }
+
+        Assert.Single(decked.World.EntityManager.ActiveEntities, p => p.GetComponent<Ui>()?.UiType == UiTypes.Title);
     }
 }

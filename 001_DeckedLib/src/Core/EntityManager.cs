@@ -1309,6 +1309,7 @@ namespace Decked.Lib.Core {
                 case TransitionTypes.BattleToTitle:
                     RemoveBattleUi();
                     RemoveSettingsUi();
+                    RemoveTitleUi();
                     AddTitleUi();
                     break;
                 case TransitionTypes.GameOver:
