@@ -18,14 +18,6 @@ public class BattleEndTests
         _fixture.Reset();
     }
 
-    private void Resolve()
-    {
-        CoroutineHandler.Tick(1);
-        _fixture.RunFrames(1);
-        CoroutineHandler.Tick(1);
-        _fixture.RunFrames(1);
-    }
-
     [Fact]
     public void WonBattleCountsTheWinAndFiresAtBattleEndActions()
     {
@@ -36,10 +28,10 @@ public class BattleEndTests
 
         // Cool Down gives 2 super when the battle ends.
         player.TakeTurn(player, BattleTests.Card("Cool Down"));
-        Resolve();
+        _fixture.Play(2, 1);
         Assert.Equal(0, player.SuperBar);
         player.TakeTurn(null, BattleTests.Card("Sweep"));
-        Resolve();
+        _fixture.Play(2, 1);
 
         Assert.True(GameManager.Get().PlayerData.NumberOfWins > wins);
         Assert.Equal(UiTypes.BattleSuccess, decked.EntityManager.UiType);
@@ -54,7 +46,7 @@ public class BattleEndTests
         var loses = GameManager.Get().PlayerData.NumberOfLoses;
 
         CoroutineHandler.Start(decked.EntityManager.ChangeStat(-player.MaxHealth, EffectTypes.Attack, player));
-        Resolve();
+        _fixture.Play(2, 1);
 
         Assert.True(player.IsDead);
         Assert.True(GameManager.Get().PlayerData.NumberOfLoses > loses);

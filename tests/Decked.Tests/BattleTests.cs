@@ -1,5 +1,4 @@
 using System.Linq;
-using Coroutine;
 using Decked.Lib.Components;
 using Decked.Lib.Core;
 using Decked.Lib.Enums;
@@ -33,33 +32,10 @@ public class BattleTests
         GameManager.Get().PlayerData.PreferenceData.FastBattleMode = false;
         GameManager.Get().CreateNewRun(decked, playerType);
         decked.EntityManager.StartBattle();
-        for (var i = 0; i < 4; i++)
-        {
-            CoroutineHandler.Tick(1.5);
-            fixture.RunFrames(1);
-        }
+        fixture.Play(4, 1.5);
 
         Assert.True(GameManager.Get().PlayerData.CurrentRun.IsInBattle);
         return GameManager.Get().Fighter;
-    }
-
-    /// <summary>
-    /// The newest live Button component with that text or image.
-    /// </summary>
-    internal Button Button(string textOrImage)
-    {
-        return _fixture.Game.Decked.World.EntityManager.ActiveEntities
-            .Select(p => p.GetComponent<Button>())
-            .Last(p => p != null && (p.ButtonText == textOrImage || p.ButtonImage == textOrImage));
-    }
-
-    /// <summary>
-    /// Lets the stat changes, which wait 0.8 seconds, take effect.
-    /// </summary>
-    private void Resolve()
-    {
-        CoroutineHandler.Tick(1);
-        _fixture.RunFrames(1);
     }
 
     [Fact]
@@ -70,7 +46,7 @@ public class BattleTests
         var jab = Card("Jab");
 
         player.TakeTurn(enemy, jab);
-        Resolve();
+        _fixture.Play(1, 1);
 
         Assert.Equal(5, _fixture.Game.Decked.World.EntityManager.ActiveEntities.Count(p => p.HasComponent<CardDetail>()));
         Assert.Equal(enemy.MaxHealth - 3, enemy.CurrentHealth);
@@ -87,7 +63,7 @@ public class BattleTests
 
         player.TakeTurn(player, Card("Guard"));
         player.TakeTurn(player, Card("Sidestep"));
-        Resolve();
+        _fixture.Play(1, 1);
 
         Assert.Equal(4, player.Block);
         Assert.Equal(1, player.Dodge);
@@ -103,11 +79,11 @@ public class BattleTests
         var stance = Card("Tiger Stance");
 
         player.TakeTurn(player, stance);
-        Resolve();
+        _fixture.Play(1, 1);
 
         Assert.Equal(stance, player.CurrentStance);
         Assert.Contains(player.CurrentEffects, p => p.Name == "Tiger Stance" && p.EffectType == EffectTypes.Strength);
-        Button("card_Tiger_Stance_playable").ButtonAction();
+        _fixture.Button("card_Tiger_Stance_playable").ButtonAction();
         Assert.Null(player.CurrentStance);
         Assert.DoesNotContain(player.CurrentEffects, p => p.Name == "Tiger Stance");
         Assert.Equal(stance, player.Hand.CardsInDeck.Peek());
@@ -120,12 +96,8 @@ public class BattleTests
         var decked = _fixture.Game.Decked;
         player.CurrentStamina = 0;
 
-        Button("End Turn").ButtonAction();
-        for (var i = 0; i < 10; i++)
-        {
-            CoroutineHandler.Tick(1);
-            _fixture.RunFrames(1);
-        }
+        _fixture.Button("End Turn").ButtonAction();
+        _fixture.Play(10, 1);
 
         Assert.All(decked.EntityManager.GetEnemies(player), p => Assert.Single(p.Hand.Graveyard));
         Assert.Equal(player.MaxStamina, player.CurrentStamina);

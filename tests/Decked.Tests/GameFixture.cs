@@ -53,6 +53,29 @@ public sealed class GameFixture : IDisposable
         RunFrames(1);
     }
 
+    /// <summary>
+    /// Lets the game's waits pass: each time, the coroutines advance by the seconds given and one
+    /// frame runs.
+    /// </summary>
+    public void Play(int times, double seconds)
+    {
+        for (var i = 0; i < times; i++)
+        {
+            CoroutineHandler.Tick(seconds);
+            RunFrames(1);
+        }
+    }
+
+    /// <summary>
+    /// The newest live Button component with that text or image.
+    /// </summary>
+    public Lib.Components.Button Button(string textOrImage)
+    {
+        return Game.Decked.World.EntityManager.ActiveEntities
+            .Select(p => p.GetComponent<Lib.Components.Button>())
+            .Last(p => p != null && (p.ButtonText == textOrImage || p.ButtonImage == textOrImage));
+    }
+
     public void RunFrames(int count)
     {
         for (var i = 0; i < count; i++)

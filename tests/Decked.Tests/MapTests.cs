@@ -85,11 +85,7 @@ public class MapTests
         run.CurrentStation = hiddenStation;
         GameManager.Get().CalculateCurrentStationPrices();
         run.Credits = 1;
-        var stationButton = decked.World.EntityManager.ActiveEntities
-            .Select(p => p.GetComponent<Button>())
-            .Last(p => p != null && p.ButtonImage == "images/subway");
-
-        stationButton.ButtonAction();
+        _fixture.Button("images/subway").ButtonAction();
         _fixture.RunFrames(2);
 
         Assert.Equal(1, run.Credits);

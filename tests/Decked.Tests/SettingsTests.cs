@@ -91,11 +91,7 @@ public class SettingsTests
         Assert.False(saved.CurrentRun.RunStarted);
         Assert.Equal(3, saved.UnlockedPlayerTypes.Count);
         // The title comes back once, even when the settings were opened over it.
-        for (var i = 0; i < 3; i++)
-        {
-            CoroutineHandler.Tick(2);
-            _fixture.RunFrames(2);
-        }
+        _fixture.Play(3, 2);
 
         Assert.Single(decked.World.EntityManager.ActiveEntities, p => p.GetComponent<Ui>()?.UiType == UiTypes.Title);
     }
