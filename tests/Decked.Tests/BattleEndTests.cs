@@ -39,17 +39,20 @@ public class BattleEndTests
     }
 
     [Fact]
-    public void LostBattleCountsTheLoss()
+    public void LossInTheEnemyPhaseIsCountedOnceAndEndsThePhase()
     {
         var player = BattleTests.StartBattle(_fixture, PlayerTypes.Brawler);
         var decked = _fixture.Game.Decked;
         var loses = GameManager.Get().PlayerData.NumberOfLoses;
+        var round = GameManager.Get().CurrentRound;
 
+        _fixture.Button("End Turn").ButtonAction();
         CoroutineHandler.Start(decked.EntityManager.ChangeStat(-player.MaxHealth, EffectTypes.Attack, player));
-        _fixture.Play(2, 1);
+        _fixture.Play(10, 1);
 
         Assert.True(player.IsDead);
-        Assert.True(GameManager.Get().PlayerData.NumberOfLoses > loses);
+        Assert.Equal(loses + 1, GameManager.Get().PlayerData.NumberOfLoses);
+        Assert.Equal(round, GameManager.Get().CurrentRound);
         Assert.Equal(UiTypes.BattleFailure, decked.EntityManager.UiType);
     }
 

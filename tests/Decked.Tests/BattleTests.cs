@@ -1,8 +1,11 @@
 using System.Linq;
+using System.Reflection;
 using Decked.Lib.Components;
 using Decked.Lib.Core;
 using Decked.Lib.Enums;
 using Decked.Lib.GameObjects;
+using Decked.Lib.Systems;
+using Microsoft.Xna.Framework;
 using Xunit;
 
 namespace Decked.Tests;
@@ -24,7 +27,8 @@ public class BattleTests
     }
 
     /// <summary>
-    /// Starts a run and a grunt battle as a Grunt station does, and lets the versus screen pass.
+    /// Starts a run and a grunt battle as a Grunt station does, and lets the versus screen pass
+    /// and the hand be dealt.
     /// </summary>
     internal static Fighter StartBattle(GameFixture fixture, PlayerTypes playerType)
     {
@@ -32,7 +36,7 @@ public class BattleTests
         GameManager.Get().PlayerData.PreferenceData.FastBattleMode = false;
         GameManager.Get().CreateNewRun(decked, playerType);
         decked.EntityManager.StartBattle();
-        fixture.Play(4, 1.5);
+        fixture.Play(6, 1.5);
 
         Assert.True(GameManager.Get().PlayerData.CurrentRun.IsInBattle);
         return GameManager.Get().Fighter;
@@ -45,6 +49,8 @@ public class BattleTests
         var enemy = _fixture.Game.Decked.EntityManager.GetEnemies(player).First();
         var jab = Card("Jab");
 
+        // A super with an empty super bar is refused and costs nothing.
+        player.TakeTurn(enemy, Card("Dragon Fist"));
         player.TakeTurn(enemy, jab);
         _fixture.Play(1, 1);
 
@@ -70,6 +76,10 @@ public class BattleTests
         player.ChangeHealth(-6);
         Assert.Equal(0, player.Dodge);
         Assert.True(player.CurrentHealth > player.MaxHealth - 6);
+        var health = player.CurrentHealth;
+        player.ChangeHealth(-3);
+        Assert.Equal(health, player.CurrentHealth);
+        Assert.Equal(1, player.Block);
     }
 
     [Fact]
@@ -82,11 +92,32 @@ public class BattleTests
         _fixture.Play(1, 1);
 
         Assert.Equal(stance, player.CurrentStance);
-        Assert.Contains(player.CurrentEffects, p => p.Name == "Tiger Stance" && p.EffectType == EffectTypes.Strength);
+        Assert.Single(player.CurrentEffects, p => p.Name == "Tiger Stance" && p.EffectType == EffectTypes.Strength);
         _fixture.Button("card_Tiger_Stance_playable").ButtonAction();
         Assert.Null(player.CurrentStance);
         Assert.DoesNotContain(player.CurrentEffects, p => p.Name == "Tiger Stance");
         Assert.Equal(stance, player.Hand.CardsInDeck.Peek());
+    }
+
+    [Fact]
+    public void CardForSelfAndAllyDroppedOnThePlayerIsPlayedOnce()
+    {
+        var player = StartBattle(_fixture, PlayerTypes.Cyborg);
+        var decked = _fixture.Game.Decked;
+        var card = Card("Guard");
+        card.CardActions.Add(new CardAction { ActivationType = ActivationTypes.Immediate, CardEffectType = EffectTypes.Block, Target = TargetTypes.Ally, Value = 1 });
+        player.Hand.CardsInDeck.Push(card);
+        decked.EntityManager.AddCardsToUi(1);
+        _fixture.Play(2, 0.5);
+        var entity = decked.World.EntityManager.ActiveEntities.Single(p => ReferenceEquals(p.GetComponent<CardDetail>(), card));
+        entity.GetComponent<SpatialDetails>().SetPosition(player.Position + new Vector2(50, 50));
+        var dragCardSystem = new DragCardSystem(decked);
+        typeof(DragCardSystem).GetField("_dragEntityId", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dragCardSystem, entity.Id);
+
+        // The mouse button is up, so the held card is dropped where it lies, on the player.
+        dragCardSystem.ProcessSystem();
+
+        Assert.Equal(player.MaxStamina - card.StaminaCost, player.CurrentStamina);
     }
 
     [Fact]

@@ -93,4 +93,26 @@ public class MapTests
         Assert.Equal(0, run.CurrentStats.TotalStationsVisited);
         Assert.Equal(UiTypes.TravelDenied, decked.EntityManager.UiType);
     }
+
+    [Fact]
+    public void TravelToAMidbossStationFightsTheMidboss()
+    {
+        var decked = _fixture.Game.Decked;
+        GameManager.Get().PlayerData.PreferenceData.FastBattleMode = false;
+        GameManager.Get().CreateNewRun(decked, PlayerTypes.Brawler);
+        decked.EntityManager.AddMapUi(true);
+        var run = GameManager.Get().PlayerData.CurrentRun;
+        // The newest station button belongs to the last station of the last visible line.
+        var station = run.Map.Subways.Last(p => !p.Invisible).Stations.Last();
+        station.Features.Clear();
+        station.Features.Add(FeatureTypes.Midboss);
+        run.Credits = 1000;
+
+        _fixture.Button("images/subway").ButtonAction();
+        _fixture.Play(4, 1.5);
+
+        Assert.Same(station, run.CurrentStation);
+        var enemy = Assert.Single(decked.EntityManager.GetEnemies(GameManager.Get().Fighter));
+        Assert.Equal("Enforcer", enemy.CharacterName, ignoreCase: true);
+    }
 }

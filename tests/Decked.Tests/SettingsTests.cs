@@ -1,9 +1,11 @@
 using System.IO;
 using Coroutine;
 using System.Linq;
+using System.Reflection;
 using Decked.Lib.Core;
 using Decked.Lib.Core.UserInterface;
 using Decked.Lib.Enums;
+using Microsoft.Xna.Framework.Audio;
 using MLEM.Ui.Elements;
 using Newtonsoft.Json;
 using Xunit;
@@ -94,5 +96,29 @@ public class SettingsTests
         _fixture.Play(3, 2);
 
         Assert.Single(decked.World.EntityManager.ActiveEntities, p => p.GetComponent<Ui>()?.UiType == UiTypes.Title);
+    }
+
+    [Fact]
+    public void MusicPlaysAtTheSavedVolume()
+    {
+        GameManager.Get().PlayerData.PreferenceData.BackgroundMusicVolume = 50;
+
+        BattleTests.StartBattle(_fixture, PlayerTypes.Punk);
+
+        var music = (SoundEffectInstance)typeof(SoundManager).GetField("_musicInstance", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_fixture.Game.Decked.SoundManager);
+        Assert.Equal(0.5f, music.Volume);
+    }
+
+    [Fact]
+    public void SettingsOpenedInBattleCloseWithRemoveSettingsUi()
+    {
+        BattleTests.StartBattle(_fixture, PlayerTypes.Cyborg);
+        _fixture.Button("gui/big-gear").ButtonAction();
+
+        _fixture.Game.Decked.EntityManager.RemoveSettingsUi();
+        _fixture.RunFrames(1);
+
+        Assert.DoesNotContain(_fixture.Game.Decked.World.EntityManager.ActiveEntities, p => p.GetComponent<Ui>()?.UiType == UiTypes.Settings);
+        Assert.Equal(UiTypes.Battle, _fixture.Game.Decked.EntityManager.UiType);
     }
 }

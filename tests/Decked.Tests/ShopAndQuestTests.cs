@@ -66,5 +66,55 @@ public class ShopAndQuestTests
         Assert.Equal(station.RealName, quest.QuestSteps.Last().StepGoal);
         Assert.False(string.IsNullOrEmpty(quest.QuestRewardValue));
         Assert.False(string.IsNullOrEmpty(quest.QuestName));
+        // Every step asks for something the player can get.
+        for (var i = 0; i < 100; i++)
+        {
+            Assert.All(Singleton<QuestEngine>.Get().GenerateQuest("Pablo").QuestSteps, p => Assert.NotEqual("", p.StepGoal.Trim()));
+        }
+    }
+
+    [Fact]
+    public void EvaluatedQuestCountsRepeatedCardsAndEnemiesAndTheCreditsHeld()
+    {
+        var decked = _fixture.Game.Decked;
+        GameManager.Get().CreateNewRun(decked, PlayerTypes.Brawler);
+        decked.EntityManager.AddMapUi(true);
+        var run = GameManager.Get().PlayerData.CurrentRun;
+        var giver = new QuestGiver { StationName = run.Map.GetAllStations().First().RealName, Name = "Thug" };
+        GameManager.Get().AddQuestGiver(giver);
+        // A giver named after a character asks for credits, then for that character's defeat.
+        var quest = Singleton<QuestEngine>.Get().GenerateQuest("Thug");
+        var defeatStep = quest.QuestSteps.Last();
+        quest.QuestSteps.Add(new QuestStep { QuestValidator = defeatStep.QuestValidator.Replace("Thug", "Jab"), DataPoint = DataPointTypes.PlayerCards, StepGoal = "Jab", QuestStepType = QuestStepTypes.GetItem });
+        run.Credits = 100;
+        run.DefeatedEnemies.AddRange(new[] { "Thug", "Thug" });
+
+        Singleton<QuestEngine>.Get().EvaluateQuest(giver);
+
+        // Brawler starts with three Jabs.
+        Assert.All(quest.QuestSteps, p => Assert.True(p.IsStatisfied));
+        Assert.True(quest.Completed);
+    }
+
+    [Fact]
+    public void QuestScreenShowsTheStepsAsTheyStand()
+    {
+        var decked = _fixture.Game.Decked;
+        GameManager.Get().CreateNewRun(decked, PlayerTypes.Punk);
+        decked.EntityManager.AddMapUi(true);
+        GameManager.Get().PlayerData.CurrentRun.Map.GetAllStations().First().Features.Add(FeatureTypes.Event);
+        decked.EntityManager.AddQuestUi();
+        var quests = GameManager.Get().PlayerData.CurrentRun.Quests;
+        quests.SelectMany(p => p.QuestSteps).ToList().ForEach(p => p.IsStatisfied = true);
+
+        foreach (var row in _fixture.Elements<Panel>(UiTypes.Quest).Where(p => p.OnPressed != null).ToList())
+        {
+            row.OnPressed(row);
+            row.OnPressed(row);
+        }
+
+        Assert.NotEmpty(quests);
+        Assert.All(quests.SelectMany(p => p.QuestSteps), p => Assert.True(p.IsStatisfied));
+        Assert.All(quests, p => Assert.True(p.Completed));
     }
 }

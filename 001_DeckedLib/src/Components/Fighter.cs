@@ -536,7 +536,7 @@ namespace Decked.Lib.Components
                 }
                 else
                 {
-                    return -1;
+                    return 0;
                 }
             }
 
@@ -789,12 +789,12 @@ namespace Decked.Lib.Components
 
             if (IsPlayer)
             {
-                CurrentStamina -= card.StaminaCost;
-
                 if (ProcessSuperIfNecessary(card) == Actions.CannotBePerformed)
                 {
                     return;
                 }
+
+                CurrentStamina -= card.StaminaCost;
 
                 Hand.PlayCard(card);
                 Singleton<GameManager>.Get().PlayerData.CurrentRun.CurrentStats.CardsPlayed++;

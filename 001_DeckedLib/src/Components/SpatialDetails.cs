@@ -18,10 +18,10 @@ namespace Decked.Lib.Components
         public float ScaleX { get; set; } = 1;
         public float ScaleY { get; set; } = 1;
         /// <summary>
-        /// The origin sits a quarter of the width across but half the height down, e.g. X=0,
-        /// Width=100 gives 25.
+        /// The origin sits at the centre, half the width across and half the height down, e.g.
+        /// X=0, Width=100 gives 50.
         /// </summary>
-        public float OriginX => X + (Width / 4);
+        public float OriginX => X + (Width / 2);
         public float OriginY => Y + (Height / 2);
         // Computed
         public Vector2 Position => new Vector2(X, Y);
@@ -31,10 +31,7 @@ namespace Decked.Lib.Components
         /// Casting to int truncates, so X=10.9 becomes 10 in the rectangle.
         /// </summary>
         public Rectangle Rectangle => new Rectangle((int)X, (int)Y, (int)Width, (int)Height);
-        /// <summary>
-        /// Built from ScaleY first and ScaleX second, so its X component holds ScaleY.
-        /// </summary>
-        public Vector2 Scale => new Vector2(ScaleY, ScaleX);
+        public Vector2 Scale => new Vector2(ScaleX, ScaleY);
         public Vector2 Origin => new Vector2(OriginX, OriginY);
 
         public void SetPosition(Vector2 position)

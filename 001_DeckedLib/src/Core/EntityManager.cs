@@ -268,7 +268,7 @@ namespace Decked.Lib.Core {
 
             if (station.Features.Contains(FeatureTypes.Grunt) || station.Features.Contains(FeatureTypes.Midboss)) {
                 RemoveMapUi();
-                StartBattle();
+                StartBattle(station.Features.Contains(FeatureTypes.Midboss) ? FeatureTypes.Midboss : null);
             }
 
             // Sensei stations open the story screen here, not a battle.
@@ -610,9 +610,8 @@ namespace Decked.Lib.Core {
 
         public void AddSettingsUi() {
             SwitchCurrentUiType(UiTypes.Settings);
-            // The settings entity goes into titleList, not settingsUI, so RemoveTitleUi expires it
-            // and RemoveSettingsUi does not.
-            Entity title = CreateEntity(Layers.ModalUI, 0, 0, titleList, "Settings");
+            // The settings entity goes into settingsUI, so RemoveSettingsUi expires it.
+            Entity title = CreateEntity(Layers.ModalUI, 0, 0, settingsUI, "Settings");
             title.AddComponent(UiFactory.CreateUi(_game, UiTypes.Settings, title.Id));
         }
 
@@ -1389,18 +1388,23 @@ namespace Decked.Lib.Core {
 
         /// <summary>
         /// The enemy phase: end-of-round effects, one turn per living enemy 2 * BattleSpeed seconds
-        /// apart, stopping as soon as either side wins, then start-of-round effects and the reset.
+        /// apart, stopping as soon as either side wins, then, while no side has won, start-of-round
+        /// effects and the reset.
         /// </summary>
         public IEnumerator<Wait> Sequence() {
             _game.CardPlayedManager.GetObserver(ActivationTypes.AtRoundEnd).Activate();
             AddVignetteUi(VignetteTypes.EnemyPhase);
             foreach (var enemy in GetEnemies(GameManager.Get().Fighter)) {
                 // The check runs before each enemy, so the turns stop once the battle is decided;
-                // each check that returns true also shows its result screen.
-                if (!enemy.IsDead && !CheckForWin() && !CheckForLose()) {
+                // the ChangeStat that decided it has already counted the result and shown its
+                // screen.
+                if (!enemy.IsDead && !GameManager.Get().Fighter.IsDead) {
                     DoRound(enemy);
                     yield return new Wait(2 * BattleSpeed);
                 }
+            }
+            if (GameManager.Get().Fighter.IsDead || GetEnemies(GameManager.Get().Fighter).All(p => p.IsDead)) {
+                yield break;
             }
             _game.CardPlayedManager.GetObserver(ActivationTypes.AtRoundStart).Activate();
             ResetFightersForNextRound();

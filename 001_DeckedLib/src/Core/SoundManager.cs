@@ -60,9 +60,9 @@ public class SoundManager : ISoundManager
     {
         var mySong = GetSong(name);
         _musicInstance = mySong.CreateInstance();
-        // The saved volume is on a 0-100 scale, so any value above 1 or below 0 plays at full
-        // volume. Only values from 0 to 1 pass through.
-        _musicInstance.Volume = Singleton<GameManager>.Get().PlayerData.PreferenceData?.BackgroundMusicVolume is > 1 or < 0f ? 1f : Singleton<GameManager>.Get().PlayerData.PreferenceData?.BackgroundMusicVolume ?? 1f;
+        // The saved volume is on a 0-100 scale, so it is divided by 100; a value outside that
+        // range plays at full volume.
+        _musicInstance.Volume = Singleton<GameManager>.Get().PlayerData.PreferenceData?.BackgroundMusicVolume is > 100 or < 0f ? 1f : (Singleton<GameManager>.Get().PlayerData.PreferenceData?.BackgroundMusicVolume ?? 100f) / 100f;
         
         _musicInstance.IsLooped = true;
         _musicInstance.Play();

@@ -230,17 +230,17 @@ namespace Decked.Lib.Quests
 				case DataPointTypes.PlayerCredits:
 					// The credits rule reads the key named after the data point, so this object
 					// has to expose a property with a matching name.
-					return new {var = Singleton<GameManager>.Get().PlayerData.CurrentRun.Credits};
+					return new {PlayerCredits = Singleton<GameManager>.Get().PlayerData.CurrentRun.Credits};
 
 				case DataPointTypes.PlayerCards:
-					var playerCards = fighter.Hand.AllCards.Select( p => p.Title );
-					// Names become keys so that JsonLogic "missing" can test them. ToDictionary
-					// throws on duplicate titles, for example two copies of one card.
+					var playerCards = fighter.Hand.AllCards.Select( p => p.Title ).Distinct();
+					// Names become keys so that JsonLogic "missing" can test them. Two copies of one
+					// card give one key.
 					return new Dictionary<string, string>(
 						playerCards.ToDictionary( p => p, p => p ) );
 
 				case DataPointTypes.PlayerTrinkets:
-					var trinkets = fighter.Trinkets.Select( p => p.Name );
+					var trinkets = fighter.Trinkets.Select( p => p.Name ).Distinct();
 					return new Dictionary<string, string>(
 						trinkets.ToDictionary( p => p, p => p ) );
 
@@ -250,7 +250,7 @@ namespace Decked.Lib.Quests
 						visitedStations.ToDictionary( p => p, p => p ) );
 
 				case DataPointTypes.PlayerDefeatedEnemies:
-					var playerDefeatedEnemies = playerData.CurrentRun.DefeatedEnemies;
+					var playerDefeatedEnemies = playerData.CurrentRun.DefeatedEnemies.Distinct();
 					return new Dictionary<string, string>(
 						playerDefeatedEnemies.ToDictionary( p => p, p => p ) );
 
@@ -316,7 +316,8 @@ namespace Decked.Lib.Quests
 			var questStepTypes = Enum.GetValues( typeof( QuestStepSubTypes ) );
 			var playerData = Singleton<GameManager>.Get().PlayerData;
 
-			return Utility.RandomEnum<QuestStepSubTypes>();
+			// Consumables are never held, so no step asks for one.
+			return Utility.RandomEnum<QuestStepSubTypes>( new List<QuestStepSubTypes> { QuestStepSubTypes.Consumable } );
 		}
 
 		void CreateQuestValidator( QuestGiver questGiver )
@@ -379,7 +380,7 @@ namespace Decked.Lib.Quests
 							dataPoint = DataPointTypes.PlayerCredits;
 							break;
 
-						// Consumable leaves itemToGet empty, so the step checks for an empty key.
+						// Consumable leaves itemToGet empty; GetQuestStepSubType never picks it.
 						case QuestStepSubTypes.Consumable:
 							dataPoint = DataPointTypes.Consumables;
 							break;

@@ -82,7 +82,8 @@ namespace Decked.Lib.Systems
                         previousMousePosition = state.Position.ToVector2();
                     }
 
-                    isDraggingWindow = state.IsButtonDown(MouseButton.Left);
+                    // A drag lasts while the button stays down after a press inside the list.
+                    isDraggingWindow = isDraggingWindow && state.IsButtonDown(MouseButton.Left);
 
                     if (!isDraggingWindow)
                     {

@@ -189,9 +189,10 @@ namespace Decked.Lib.Systems
 
                                     // && binds before ||. Enemy cards play only on non-player
                                     // fighters, while AllEnemies, Ally and AllAllies cards play on
-                                    // any fighter, including the player.
-                                    if (!fighter.IsPlayer && cardDetail.Targets(TargetTypes.Enemy) ||
-                                        cardDetail.Targets(TargetTypes.AllEnemies) || cardDetail.Targets(TargetTypes.Ally) || cardDetail.Targets(TargetTypes.AllAllies))
+                                    // any fighter, including the player, unless the card was
+                                    // already played on the player above.
+                                    if (!droppedOnEntity.HasComponent<Expired>() && (!fighter.IsPlayer && cardDetail.Targets(TargetTypes.Enemy) ||
+                                        cardDetail.Targets(TargetTypes.AllEnemies) || cardDetail.Targets(TargetTypes.Ally) || cardDetail.Targets(TargetTypes.AllAllies)))
                                     {
                                         Singleton<GameManager>.Get().Fighter.TakeTurn(fighter, cardDetail);
                                         droppedOnEntity.AddComponent(new Expired());
@@ -243,7 +244,7 @@ namespace Decked.Lib.Systems
                 // Same Super rule as the hover colour. A non-card draggable counts as valid here.
                 var validCard = (cardDetails == null || cardDetails.CardType != CardTypes.Super) || (cardDetails != null && cardDetails.CardType == CardTypes.Super &&
                         Singleton<GameManager>.Get().Fighter.SuperBar > 0);
-                if (draggable != null && spatialDetails.Rectangle.Contains(Microsoft.Xna.Framework.Input.Mouse.GetState().Position) && Microsoft.Xna.Framework.Input.Mouse.GetState().LeftButton == ButtonState.Pressed && hovered?.Color != Microsoft.Xna.Framework.Color.Red && cardDetails.StaminaCost <= Singleton<GameManager>.Get().Fighter.CurrentStamina
+                if (draggable != null && spatialDetails.Rectangle.Contains(Microsoft.Xna.Framework.Input.Mouse.GetState().Position) && Microsoft.Xna.Framework.Input.Mouse.GetState().LeftButton == ButtonState.Pressed && hovered?.Color != Microsoft.Xna.Framework.Color.Red && (cardDetails == null || cardDetails.StaminaCost <= Singleton<GameManager>.Get().Fighter.CurrentStamina)
                     && validCard)
                 {
                     return _entities[i].Id;

@@ -140,11 +140,6 @@ public class TurnActionHandlerBase {
                                     turnAction.ActivationType != ActivationTypes.OnBlocked &&
                                     turnAction.ActivationType != ActivationTypes.OnDodged;
 
-            // Stance cards run their script again after all card actions, without the Self binding
-            // used above.
-            if(turnAction.CardDetail.CardType == Enums.CardTypes.Stance && !string.IsNullOrEmpty(turnAction.CardDetail.Script)) {
-                Singleton<ScriptManager>.Get().RunScript(turnAction.CardDetail.Script);
-            }
             //write all turn actions
             Singleton<Logger>.Get().WriteInfo(JsonConvert.SerializeObject(turnAction,new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore }));
         }

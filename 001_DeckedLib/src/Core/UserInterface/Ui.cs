@@ -572,7 +572,6 @@ new Vector2(60, 60),
                                 Texture = new NinePatch(_decked.ArtManager.GetTexture("gui/glasspanel"), 15),
                             });
                             foreach (QuestStep step in quest.QuestSteps) {
-                                step.IsStatisfied = Utility.GetRandom(0, 100) > 49 ? true : false;
                                 quests.AddChild(new Image(
                                         Anchor.AutoLeft,
                                         new Vector2(20, 20),
