@@ -380,7 +380,7 @@ namespace Decked.Lib.Components
         private void SetSubwayLine(SubwayLine subwayLine)
         {
             // Generate stations
-            for (var i = 0; i < Utility.GetRandom(6, _subwayStationCount); i++)
+            for (int i = 0, stationCount = Utility.GetRandom(6, _subwayStationCount); i < stationCount; i++)
             {
                 var spotFound = false;
 

@@ -38,10 +38,14 @@ namespace Decked.Lib.Systems
                     .GetAll(typeof(SpatialDetails))
                     .GetOne(typeof(Draggable), typeof(DragParent), typeof(DropTarget), typeof(MovingObjectDestination)));
 
-            // Leaving the battle UI drops the reference to the held card without changing its
-            // Draggable state.
+            // Leaving the battle UI drops the held card, which heads back to the hand.
             if (!_game.EntityManager.IsControlLive(UiTypes.Battle))
             {
+                if (_dragEntityId != -1 && _game.World.EntityManager.GetEntity(_dragEntityId)?.GetComponent<Draggable>() is Draggable held)
+                {
+                    held.State = DragStates.ReturningToParent;
+                }
+
                 _dragEntityId = -1;
                 return;
             }

@@ -360,8 +360,8 @@ internal class RenderSystem : ProcessingSystem {
     }
 
     /// <summary>
-    /// The text is drawn twice at the same spot, black first then white, so the shadow is fully
-    /// covered; RenderLabel uses the same pair of calls.
+    /// The text is drawn twice, a black shadow first then white on top; RenderLabel uses the
+    /// same pair of calls.
     /// </summary>
     private void RenderTooltip(SpatialDetails spatialDetails, ToolTip tooltip, GameTime gameTime) {
         if (!tooltip.Shown) {
@@ -1009,17 +1009,18 @@ internal class RenderSystem : ProcessingSystem {
         bool renderAsDropShadow = false,
         Tweenable? tween = null) {
         // Without a tween the text is fully opaque; the drop shadow uses the same alpha as the
-        // text.
+        // text and sits 2 px down and right of it.
         var alpha = (byte) Math.Round(tween?.Alpha ?? 255);
+        var position = renderAsDropShadow ? spatialDetails.Position + new Vector2(2, 2) : spatialDetails.Position;
 
         // Text with both angle brackets goes through MLEM formatting so inline codes are applied;
         // other text is drawn plainly.
         if (text.Contains('<') && text.Contains('>')) {
             var textFormatter = new TextFormatter();
             TokenizedString tokens = textFormatter.Tokenize(font, text);
-            tokens.Draw(gameTime, this._game.SpriteBatch, spatialDetails.Position, font, new Color(renderAsDropShadow ? Color.Black : Color.White, alpha), 1f, 1f);
+            tokens.Draw(gameTime, this._game.SpriteBatch, position, font, new Color(renderAsDropShadow ? Color.Black : Color.White, alpha), 1f, 1f);
         } else {
-            font.DrawString(this._game.SpriteBatch, text, spatialDetails.Position, new Color(renderAsDropShadow ? Color.Black : Color.White, alpha));
+            font.DrawString(this._game.SpriteBatch, text, position, new Color(renderAsDropShadow ? Color.Black : Color.White, alpha));
         }
     }
 }

@@ -266,9 +266,7 @@ namespace Decked.Lib.Systems
             //center bar colour //change over /transition zone
             else if (percent >= 0.26 && percent <= 0.74)
             {
-                // The blend uses Percent from the previous frame, since Percent is not updated
-                // until the end of this method.
-                animatedBar.CurrentBarColor = Color.Lerp(Color.Red, Color.Lime, (float)animatedBar.Percent);
+                animatedBar.CurrentBarColor = Color.Lerp(Color.Red, Color.Lime, (float)percent);
             }
             //lower part of bar you are red
             else
