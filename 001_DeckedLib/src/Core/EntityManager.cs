@@ -1472,7 +1472,7 @@ namespace Decked.Lib.Core {
 
         public void PrintEntities() {
             var contents = JsonConvert.SerializeObject(_world);
-            File.WriteAllText($"C:\\temp\\world_{DateTime.UtcNow:dd_MM_yyyy-hh_mm_ss}.json", contents);
+            File.WriteAllText($"C:\\temp\\world_{DateTime.UtcNow:dd_MM_yyyy-HH_mm_ss}.json", contents);
         }
 
         public void AddShopUi() {
