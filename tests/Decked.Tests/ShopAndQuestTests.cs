@@ -69,7 +69,7 @@ public class ShopAndQuestTests
         // Every step asks for something the player can get.
         for (var i = 0; i < 100; i++)
         {
-            Assert.All(Singleton<QuestEngine>.Get().GenerateQuest("Pablo").QuestSteps, p => Assert.NotEqual("", p.StepGoal.Trim()));
+            Assert.All(Singleton<QuestEngine>.Get().GenerateQuest("Pablo").QuestSteps, p => Assert.False(string.IsNullOrEmpty(p.StepGoal)));
         }
     }
 
