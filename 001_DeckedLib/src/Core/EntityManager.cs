@@ -162,8 +162,8 @@ namespace Decked.Lib.Core {
             // from the battle screen; outside a battle, leaving the map means travelling to a
             // station.
             if (GameManager.Get().PlayerData.CurrentRun.IsInBattle) {
-                Entity menuButton = CreateEntity(Layers.ModalUI, _game.GameWidth - 90, 20, mapUi, "Map close button", 70, 70);
-                menuButton.AddComponent(new Button() {
+                Entity closeButton = CreateEntity(Layers.ModalUI, _game.GameWidth - 90, 20, mapUi, "Map close button", 70, 70);
+                closeButton.AddComponent(new Button() {
                     ButtonType = ButtonTypes.Image,
                     ButtonImage = "gui/close",
                     Color = Color.White,
@@ -330,8 +330,8 @@ namespace Decked.Lib.Core {
                 Name = "images/divert"
             });
 
-            Entity dodgeParticles = CreateEntity(Layers.UI2, 420, 30, battleList, "Player dodge", 50, 50);
-            dodgeParticles.AddComponent(new Label() {
+            Entity dodgeLabel = CreateEntity(Layers.UI2, 420, 30, battleList, "Player dodge", 50, 50);
+            dodgeLabel.AddComponent(new Label() {
                 Classification = Classifications.PlayerDodge,
                 Color = Color.White,
                 FontName = "ethno",
@@ -340,8 +340,8 @@ namespace Decked.Lib.Core {
                 ShowDropShadow = true
             });
 
-            Entity blockParticles = CreateEntity(Layers.UI2, 420, 80, battleList, "Player block", 50, 50);
-            blockParticles.AddComponent(new Label() {
+            Entity blockLabel = CreateEntity(Layers.UI2, 420, 80, battleList, "Player block", 50, 50);
+            blockLabel.AddComponent(new Label() {
                 Classification = Classifications.PlayerBlock,
                 Color = Color.White,
                 FontName = "ethno",
@@ -380,13 +380,13 @@ namespace Decked.Lib.Core {
             int x = 0;
             int y = 0;
             foreach (Trinket trinket in playerTrinkets) {
-                Entity trinketDude = CreateEntity(Layers.UI2, 500 + x, 125 + y, battleList, $"Player trinket {trinket.Name}", 50, 50);
-                trinketDude.AddComponent(new NinePatch() {
+                Entity trinketIcon = CreateEntity(Layers.UI2, 500 + x, 125 + y, battleList, $"Player trinket {trinket.Name}", 50, 50);
+                trinketIcon.AddComponent(new NinePatch() {
                     Color = Color.White,
                     Name = "gui/panel"
                 });
 
-                trinketDude.AddComponent(new Image() {
+                trinketIcon.AddComponent(new Image() {
                     Name = $"images/{trinket.Icon}"
                 });
 
@@ -394,7 +394,7 @@ namespace Decked.Lib.Core {
                 // negative values are shown in red, and negatives already carry their own minus
                 // sign.
                 var trinketText = $"<u>{trinket.Name}</u>\n{trinket.Description}\n{string.Join("\n", trinket.TrinketEffects.Select(p => p.Effect.Value > 0 ? $"<c Green>{p.Effect.EffectType} +{p.Effect.Value}</c>" : $"<c Red>{p.Effect.EffectType} {p.Effect.Value}</c>"))}";
-                trinketDude.AddComponent(new ToolTip(0.01f) {
+                trinketIcon.AddComponent(new ToolTip(0.01f) {
                     Text = trinketText,
                     BackgroundColor = Color.Black,
                     TextColor = Color.White,
@@ -506,8 +506,8 @@ namespace Decked.Lib.Core {
                 Color = Color.Blue
             });
 
-            Entity cardListSettingsButton = CreateEntity(Layers.ModalUI3, 1266, 50, cardListUi, "Battle card list close button", 50, 50);
-            cardListSettingsButton.AddComponent(new Button() {
+            Entity cardListCloseButton = CreateEntity(Layers.ModalUI3, 1266, 50, cardListUi, "Battle card list close button", 50, 50);
+            cardListCloseButton.AddComponent(new Button() {
                 ButtonImage = "gui/close",
                 ButtonType = ButtonTypes.Image,
                 Color = Color.White,
@@ -554,9 +554,9 @@ namespace Decked.Lib.Core {
             var possibleCharacters = GameManager.Get().Data.Characters.Where(p => p.CharacterType == CharacterTypes.Regular);
             // If no regular characters exist, the count is zero and this index is out of range.
             var characterToChoose = possibleCharacters.ToArray()[Utility.GetRandom(0, possibleCharacters.Count())];
-            int rand = Utility.GetRandom(100, 1200);
-            int rand2 = Utility.GetRandom(150, 420);
-            _enemies.Add(AddCharacterInternal(characterToChoose.Name, rand, rand2));
+            int x = Utility.GetRandom(100, 1200);
+            int y = Utility.GetRandom(150, 420);
+            _enemies.Add(AddCharacterInternal(characterToChoose.Name, x, y));
         }
 
         /// <summary>
@@ -611,8 +611,8 @@ namespace Decked.Lib.Core {
         public void AddSettingsUi() {
             SwitchCurrentUiType(UiTypes.Settings);
             // The settings entity goes into settingsUI, so RemoveSettingsUi expires it.
-            Entity title = CreateEntity(Layers.ModalUI, 0, 0, settingsUI, "Settings");
-            title.AddComponent(UiFactory.CreateUi(_game, UiTypes.Settings, title.Id));
+            Entity settingsScreen = CreateEntity(Layers.ModalUI, 0, 0, settingsUI, "Settings");
+            settingsScreen.AddComponent(UiFactory.CreateUi(_game, UiTypes.Settings, settingsScreen.Id));
         }
 
         public void AddTitleUi() {
@@ -647,9 +647,9 @@ namespace Decked.Lib.Core {
                     break;
                 case VignetteTypes.EnemyPhase:
                     SwitchCurrentUiType(UiTypes.None);
-                    Entity image2 = CreateEntity(Layers.ModalBackground, 0, 0, vignetteList, "Vignette enemyphase", _game.GameWidth, _game.GameHeight);
+                    Entity enemyPhaseTint = CreateEntity(Layers.ModalBackground, 0, 0, vignetteList, "Vignette enemyphase", _game.GameWidth, _game.GameHeight);
                     // A transparent red tint over the table while enemies play.
-                    image2.AddComponent(new NinePatch {
+                    enemyPhaseTint.AddComponent(new NinePatch {
                         Name = "gui/panel",
                         Color = new Color(Color.Red, 50)
                     });
@@ -742,22 +742,22 @@ namespace Decked.Lib.Core {
                     SwitchCurrentUiType(UiTypes.None);
                     // Alpha goes from 0 to 255 over 1.5 seconds, matching the first wait in
                     // TransitionToNextScene.
-                    Entity imageFadeInIn = CreateEntity(Layers.Vignette, 0, 0, vignetteList, "Vignette fadetoblack", _game.GameWidth, _game.GameHeight);
-                    imageFadeInIn.AddComponent(new Image() {
+                    Entity fadeToBlackImage = CreateEntity(Layers.Vignette, 0, 0, vignetteList, "Vignette fadetoblack", _game.GameWidth, _game.GameHeight);
+                    fadeToBlackImage.AddComponent(new Image() {
                         Name = "blank",
                         Color = new Color(Color.Black, 0)
                     });
-                    imageFadeInIn.AddComponent(new Tweenable(TweenableTypes.FadeToBlack, 0, 255, 1.500f));
+                    fadeToBlackImage.AddComponent(new Tweenable(TweenableTypes.FadeToBlack, 0, 255, 1.500f));
                     break;
                 case VignetteTypes.FadeFromBlack:
                     SwitchCurrentUiType(UiTypes.None);
-                    Entity imageFadeInOut = CreateEntity(Layers.Vignette, 0, 0, vignetteList, "Vignette fadefromblack", _game.GameWidth, _game.GameHeight);
-                    imageFadeInOut.AddComponent(new Image() {
+                    Entity fadeFromBlackImage = CreateEntity(Layers.Vignette, 0, 0, vignetteList, "Vignette fadefromblack", _game.GameWidth, _game.GameHeight);
+                    fadeFromBlackImage.AddComponent(new Image() {
                         Name = "blank",
                         Color = new Color(Color.Black, 0)
                     });
                     // The same tween type with the values reversed fades from black back to clear.
-                    imageFadeInOut.AddComponent(new Tweenable(TweenableTypes.FadeToBlack, 255, 0, 1.500f));
+                    fadeFromBlackImage.AddComponent(new Tweenable(TweenableTypes.FadeToBlack, 255, 0, 1.500f));
                     break;
 
             }
@@ -794,8 +794,8 @@ namespace Decked.Lib.Core {
         /// its own defaults. The delay holds back drawing.
         /// </summary>
         private Entity CreateEntity(Layers layer, int x, int y, List<long> entityList, string entityName, int? width = null, int? height = null, float delay = 0) {
-            Entity pass = _world.CreateEntity();
-            pass.AddComponent(new Rendereable(layer) {
+            Entity entity = _world.CreateEntity();
+            entity.AddComponent(new Rendereable(layer) {
                 Delay = delay
             });
             SpatialDetails dets = new() {
@@ -805,10 +805,10 @@ namespace Decked.Lib.Core {
             if (width.HasValue) { dets.Width = width.Value; }
             if (height.HasValue) { dets.Height = height.Value; }
 
-            pass.AddComponent(dets);
+            entity.AddComponent(dets);
 
-            entityList.Add(pass.UniqueId);
-            return pass;
+            entityList.Add(entity.UniqueId);
+            return entity;
         }
 
         /// <summary>
@@ -991,8 +991,8 @@ namespace Decked.Lib.Core {
             });
 
 
-            Entity title = CreateEntity(Layers.ModalBackground, 0, 0, expositionList, "Exposition UI");
-            title.AddComponent(UiFactory.CreateUi(_game, UiTypes.Exposition, title.Id));
+            Entity expositionScreen = CreateEntity(Layers.ModalBackground, 0, 0, expositionList, "Exposition UI");
+            expositionScreen.AddComponent(UiFactory.CreateUi(_game, UiTypes.Exposition, expositionScreen.Id));
         }
 
         public void AddCharacterSelectUi() {
@@ -1008,8 +1008,8 @@ namespace Decked.Lib.Core {
             RemoveExpositionUI();
             SwitchCurrentUiType(UiTypes.CharacterSelect);
 
-            Entity title = CreateEntity(Layers.ModalBackground, 0, 0, characterSelectList, "Characterselect Ui");
-            title.AddComponent(UiFactory.CreateUi(_game, UiTypes.CharacterSelect, title.Id));
+            Entity characterSelectScreen = CreateEntity(Layers.ModalBackground, 0, 0, characterSelectList, "Characterselect Ui");
+            characterSelectScreen.AddComponent(UiFactory.CreateUi(_game, UiTypes.CharacterSelect, characterSelectScreen.Id));
         }
 
         /// <summary>
@@ -1092,8 +1092,8 @@ namespace Decked.Lib.Core {
             });
 
             SwitchCurrentUiType(UiTypes.Credits);
-            Entity title = CreateEntity(Layers.ModalBackground, 0, 0, creditsList, "Credits Ui");
-            title.AddComponent(UiFactory.CreateUi(_game, UiTypes.Credits, title.Id));
+            Entity creditsScreen = CreateEntity(Layers.ModalBackground, 0, 0, creditsList, "Credits Ui");
+            creditsScreen.AddComponent(UiFactory.CreateUi(_game, UiTypes.Credits, creditsScreen.Id));
             _game.SoundManager.PlayMusic("music/ending");
         }
 
@@ -1146,8 +1146,7 @@ namespace Decked.Lib.Core {
         }
 
         public void AddCardsToUi(int amount) {
-            Fighter playerFighter = GameManager.Get().Fighter;
-            CoroutineHandler.Start(AddCardToFighter(playerFighter, amount));
+            CoroutineHandler.Start(AddCardToFighter(GameManager.Get().Fighter, amount));
         }
 
         /// <summary>
@@ -1251,32 +1250,30 @@ namespace Decked.Lib.Core {
                 // follow a single 1..3 roll.
                 for (int i = 0; i < Utility.GetRandom(1, 4); i++) {
                     var characterToChoose = possibleCharacters.ToArray()[Utility.GetRandom(0, possibleCharacters.Count())];
-                    var idd = AddCharacterInternal(characterToChoose.Name, 20 + (i * 300), 300);
-                    _enemies.Add(idd);
+                    _enemies.Add(AddCharacterInternal(characterToChoose.Name, 20 + (i * 300), 300));
                 }
             } else {
                 // Midboss, Sensei and Boss each map to their own character type. Any other feature
                 // falls back to regular and gives a single enemy.
-                var possibleCharacter = CharacterTypes.Regular;
+                var characterType = CharacterTypes.Regular;
 
                 if (feature != null) {
                     switch (feature.Value) {
                         case FeatureTypes.Midboss:
-                            possibleCharacter = CharacterTypes.MidBoss;
+                            characterType = CharacterTypes.MidBoss;
                             break;
                         case FeatureTypes.Sensei:
-                            possibleCharacter = CharacterTypes.Sensei;
+                            characterType = CharacterTypes.Sensei;
                             break;
                         case FeatureTypes.Boss:
-                            possibleCharacter = CharacterTypes.Boss;
+                            characterType = CharacterTypes.Boss;
                             break;
                     }
                 }
-                var possibleCharacters = GameManager.Get().Data.Characters.Where(p => p.CharacterType == possibleCharacter);
+                var possibleCharacters = GameManager.Get().Data.Characters.Where(p => p.CharacterType == characterType);
                 // With no character of the chosen type, this index is out of range.
                 var characterToChoose = possibleCharacters.ToArray()[Utility.GetRandom(0, possibleCharacters.Count())];
-                var id = AddCharacterInternal(characterToChoose.Name, 320, 300);
-                _enemies.Add(id);
+                _enemies.Add(AddCharacterInternal(characterToChoose.Name, 320, 300));
             }
 
 
@@ -1477,9 +1474,9 @@ namespace Decked.Lib.Core {
 
         public void AddShopUi() {
             SwitchCurrentUiType(UiTypes.Shop);
-            Entity title = CreateEntity(Layers.ModalBackground, 0, 0, shopList, "Shop UI");
+            Entity shopScreen = CreateEntity(Layers.ModalBackground, 0, 0, shopList, "Shop UI");
             // Builds the UI from the UiType just set above.
-            title.AddComponent(UiFactory.CreateUi(_game, UiType, title.Id));
+            shopScreen.AddComponent(UiFactory.CreateUi(_game, UiType, shopScreen.Id));
         }
 
         public void RemoveShopUi() {
@@ -1496,8 +1493,8 @@ namespace Decked.Lib.Core {
 
         public void AddStoryUi() {
             SwitchCurrentUiType(UiTypes.Story);
-            Entity title = CreateEntity(Layers.ModalBackground, 0, 0, storyList, "Story UI");
-            title.AddComponent(UiFactory.CreateUi(_game, UiType, title.Id));
+            Entity storyScreen = CreateEntity(Layers.ModalBackground, 0, 0, storyList, "Story UI");
+            storyScreen.AddComponent(UiFactory.CreateUi(_game, UiType, storyScreen.Id));
         }
 
         public void RemoveStoryUi() {
@@ -1514,8 +1511,8 @@ namespace Decked.Lib.Core {
 
         public void AddQuestUi() {
             SwitchCurrentUiType(UiTypes.Quest);
-            Entity title = CreateEntity(Layers.ModalBackground2, 0, 0, questList, "Quest ModalBackground");
-            title.AddComponent(UiFactory.CreateUi(_game, UiType, title.Id));
+            Entity questScreen = CreateEntity(Layers.ModalBackground2, 0, 0, questList, "Quest ModalBackground");
+            questScreen.AddComponent(UiFactory.CreateUi(_game, UiType, questScreen.Id));
         }
 
         public void RemoveQuestUi() {
@@ -1577,8 +1574,8 @@ namespace Decked.Lib.Core {
 
             SwitchCurrentUiType(UiTypes.Quit);
             // The quit prompt goes into questList, so RemoveQuestUi removes it.
-            Entity title = CreateEntity(Layers.ModalBackground2, 0, 0, questList, "Quit Confirmation Ui");
-            title.AddComponent(UiFactory.CreateUi(_game, UiTypes.Quit, title.Id));
+            Entity quitConfirmation = CreateEntity(Layers.ModalBackground2, 0, 0, questList, "Quit Confirmation Ui");
+            quitConfirmation.AddComponent(UiFactory.CreateUi(_game, UiTypes.Quit, quitConfirmation.Id));
         }
 
         public void StartGameOver() {
@@ -1612,8 +1609,8 @@ namespace Decked.Lib.Core {
 
         public void AddTravelDeniedModalUi() {
             SwitchCurrentUiType(UiTypes.TravelDenied);
-            Entity title = CreateEntity(Layers.ModalUI3, 0, 0, travelDeniedList, "TravelDenied");
-            title.AddComponent(UiFactory.CreateUi(_game, UiType, title.Id));
+            Entity travelDeniedModal = CreateEntity(Layers.ModalUI3, 0, 0, travelDeniedList, "TravelDenied");
+            travelDeniedModal.AddComponent(UiFactory.CreateUi(_game, UiType, travelDeniedModal.Id));
         }
 
         public void RemoveTravelDeniedModalUi() {
@@ -1636,7 +1633,7 @@ namespace Decked.Lib.Core {
         public void AddRemoveStanceButton() {
             var playerFighter = GameManager.Get().Fighter;
             Entity exitStanceButton = CreateEntity(Layers.BattleCharacter, 1200, 350, battleList, "Battle Exit stance", 124, 87);
-            var exitStance = $"card_{playerFighter.CurrentStance.Title.Replace(" ", "_")}_playable";
+            var exitStanceImage = $"card_{playerFighter.CurrentStance.Title.Replace(" ", "_")}_playable";
             exitStanceButton.AddComponent(new Button {
                 ButtonAction = () => {
                     playerFighter.Hand.CardsInDeck.Push(playerFighter.CurrentStance);
@@ -1644,7 +1641,7 @@ namespace Decked.Lib.Core {
                     playerFighter.RemoveEffects(DurationTypes.SwitchStance);
                     ExpireEntity(exitStanceButton.Id);
                 },
-                ButtonImage = exitStance,
+                ButtonImage = exitStanceImage,
                 ButtonType = ButtonTypes.Image,
                 Color = Color.SlateGray,
                 UiType = UiTypes.Battle
