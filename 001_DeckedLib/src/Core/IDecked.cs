@@ -39,10 +39,10 @@ namespace Decked.Lib.Core
         void LoadGame();
         void WindowOnClientSizeChanged(object sender, EventArgs eventArgs);
         /// <summary>
-        /// The clearCards flag decides whether earlier card textures are cleared before these are
-        /// stored.
+        /// The playable flag decides which of the two versions of these cards is stored: the
+        /// playable one or the one that can't be played.
         /// </summary>
-        void StoreCardTextures(HashSet<CardDetail> cardsToStore, bool clearCards);
+        void StoreCardTextures(HashSet<CardDetail> cardsToStore, bool playable);
         GameTime GetGameTime();
     }
 }

@@ -52,7 +52,7 @@ namespace Decked.Lib.Core.UserInterface
 
             // The nine-patch is drawn before base.Draw, so base rendering and children appear on
             // top.
-            batch.Draw((NinePatch)texture, this.DisplayArea, color, this.Scale);
+            batch.Draw(texture, this.DisplayArea, color, this.Scale);
             base.Draw(time, batch, alpha, context);
         }
     }

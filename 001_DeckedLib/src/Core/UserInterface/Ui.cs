@@ -215,12 +215,11 @@ namespace Decked.Lib.Core.UserInterface
             alert.AddChild(new VerticalSpace(40));
             alert.AddChild(new Paragraph(Anchor.AutoCenter, 400, $"<s> {Utility.GetRandomListEntry("TravelDenied")}</s>", true));
             alert.AddChild(new VerticalSpace(40));
-            Button line = new Button(anchor: Anchor.AutoCenter, size: new Vector2(150, 50), Utility.GetRandomListEntry("Acknowledgements"))
+            alert.AddChild(new Button(anchor: Anchor.AutoCenter, size: new Vector2(150, 50), Utility.GetRandomListEntry("Acknowledgements"))
             {
                 OnPressed = (element) => { _decked.EntityManager.RemoveTravelDeniedModalUi(); },
                 NormalColor = Color.SlateGray
-            };
-            alert.AddChild(line);
+            });
         }
         /// <summary>
         /// The credits panel is kept in a field because Update auto-scrolls it while this instance
@@ -560,7 +559,7 @@ new Vector2(60, 60),
                             // row, so only the last pressed quest is shown.
                             questDetails.RemoveChildren();
                             questDetails.AddChild(new Paragraph(Anchor.TopLeft, _decked.GameWidth / 2, "Details:") { TextColor = Color.Black });
-                            Panel quests = questDetails.AddChild(
+                            Panel stepsPanel = questDetails.AddChild(
                                 new Panel(
                                     Anchor.AutoLeft,
                                     new Vector2(1, 1),
@@ -572,11 +571,11 @@ new Vector2(60, 60),
                                 Texture = new NinePatch(_decked.ArtManager.GetTexture("gui/glasspanel"), 15),
                             });
                             foreach (QuestStep step in quest.QuestSteps) {
-                                quests.AddChild(new Image(
+                                stepsPanel.AddChild(new Image(
                                         Anchor.AutoLeft,
                                         new Vector2(20, 20),
                                         new TextureRegion(_decked.ArtManager.GetTexture($"gui/{(step.IsStatisfied ? "checkBoxChecked" : "checkBoxUnchecked")}"))));
-                                quests.AddChild(new Paragraph(
+                                stepsPanel.AddChild(new Paragraph(
                                                         Anchor.AutoInline,
                                                         _decked.GameWidth / 4,
                                                         $" {step.ToString()}")
@@ -585,12 +584,12 @@ new Vector2(60, 60),
                             // Completed holds only if every step is satisfied. A quest with no
                             // steps counts as completed, because All is true on an empty sequence.
                             quest.Completed = quest.QuestSteps.All(p => p.IsStatisfied);
-                            quests.DrawColor = quest.Completed ? Color.Green : Color.Red;
-                            quests.AddChild(new Image(
+                            stepsPanel.DrawColor = quest.Completed ? Color.Green : Color.Red;
+                            stepsPanel.AddChild(new Image(
                                     Anchor.AutoLeft,
                                     new Vector2(20, 20),
                                     new TextureRegion(_decked.ArtManager.GetTexture($"gui/{(quest.Completed ? "checkBoxChecked" : "checkBoxUnchecked")}"))));
-                            quests.AddChild(new Paragraph(
+                            stepsPanel.AddChild(new Paragraph(
                                                     Anchor.AutoInline,
                                                     _decked.GameWidth / 4,
                                                     $" Reward: {(quest.Completed ? " Got" : " Get")} {quest.QuestRewardValue}")
@@ -704,7 +703,7 @@ new Vector2(60, 60),
                             // Tooltip text: positive effect values are green with an explicit "+",
                             // zero or negative values are red. For example, Damage 2 shows as
                             // "Damage +2" and Damage -1 as "Damage -1".
-                            string buttonTitle =
+                            string tooltipText =
                                 $"<u>{trinket.Name}</u>\n" +
                                 $"{trinket.Description}\n" +
                                 $"{string.Join("\n", trinket.TrinketEffects.Select(p => p.Effect.Value > 0 ? $"<c Green>{p.Effect.EffectType} +{p.Effect.Value}</c>" : $"<c Red>{p.Effect.EffectType} {p.Effect.Value}</c>"))}";
@@ -714,7 +713,7 @@ new Vector2(60, 60),
                                 Anchor.AutoInline,
                                 new Vector2(75, 75),
                                 null,
-                                buttonTitle)
+                                tooltipText)
                             {
                                 CanBePressed = false,
                                 CanBeSelected = false,
@@ -734,11 +733,11 @@ new Vector2(60, 60),
                             .Where(p => p.IsStartingCard == true)
                             .GroupBy(p => p.Card.Title))
                         {
-                            Card cardPlayed = Singleton<GameManager>.Get().Data.Cards.First(p => p.Title.Equals(characterPile.Key));
+                            Card startingCard = Singleton<GameManager>.Get().Data.Cards.First(p => p.Title.Equals(characterPile.Key));
                             cardsGroup.AddChild(new Image(
                                 Anchor.AutoInline,
                                 new Vector2(120, 177),
-                                new TextureRegion(_decked.ArtManager.GetCard(cardPlayed.Title, true), 0, 0, 240, 354)));
+                                new TextureRegion(_decked.ArtManager.GetCard(startingCard.Title, true), 0, 0, 240, 354)));
                             // The "xN" label appears only for duplicates. For example, three
                             // copies of one card show a single image followed by "x3".
                             if (characterPile.Count() > 1)
@@ -923,7 +922,7 @@ new Vector2(60, 60),
             ShopChoices shopChoices = Singleton<GameManager>.Get().GetShopChoices();
 
             // A HashSet removes repeated cards before the textures are stored.
-            _decked.StoreCardTextures(shopChoices.CardsForSale.ToHashSet(), clearCards: true);
+            _decked.StoreCardTextures(shopChoices.CardsForSale.ToHashSet(), playable: true);
 
             Panel playerInfoPanel = new Panel(
                 Anchor.Center,
@@ -992,20 +991,20 @@ new Vector2(60, 60),
                 foreach (CardDetail card in shopChoices.CardsForSale)
                 {
                 cardPanel.AddChild(new VerticalSpace(20));
-                Panel cg = new Panel(Anchor.AutoLeft, new Vector2(600, 250), Vector2.Zero, true, false, false)
+                Panel cardRow = new Panel(Anchor.AutoLeft, new Vector2(600, 250), Vector2.Zero, true, false, false)
                     {
                         Texture = new NinePatch(_decked.ArtManager.GetTexture("gui/panel"), 15),
                         DrawColor = new Color(Color.Gray, 120)
                     };
-                        cg
+                        cardRow
                         .AddChild(new Paragraph(Anchor.AutoInline, 300,
                                         $"{card.Title}, {card.Description}, ${card.Cost}"));
-                        cg.AddChild(new Image(Anchor.AutoInline,
+                        cardRow.AddChild(new Image(Anchor.AutoInline,
                                               new Vector2(120, 177),
                                               new TextureRegion(_decked.ArtManager.GetCard(card.Title, true), 0, 0, 240, 354)));
 
-                        cg.AddChild(new Group(Anchor.AutoInline, new Vector2(50, 50), true));
-                        cg.AddChild(
+                        cardRow.AddChild(new Group(Anchor.AutoInline, new Vector2(50, 50), true));
+                        cardRow.AddChild(
                         new Button(
                             Anchor.AutoInline,
                             new Vector2(100, 50),
@@ -1039,7 +1038,7 @@ new Vector2(60, 60),
 
                         }
                     );
-                    cardPanel.AddChild(cg);
+                    cardPanel.AddChild(cardRow);
                 }
                
             trinketPanel.AddChild(new Paragraph(
@@ -1051,7 +1050,7 @@ new Vector2(60, 60),
             foreach (Trinket trinket in shopChoices.TrinketsForSale)
             {
                 trinketPanel.AddChild(new VerticalSpace(20));
-                Panel tg = new Panel(
+                Panel trinketRow = new Panel(
                     Anchor.AutoLeft,
                      new Vector2(600, 250),
                      Vector2.Zero,
@@ -1066,14 +1065,14 @@ new Vector2(60, 60),
                 // handler. The price shown and the price charged therefore always match, but the
                 // same trinket can show a different price the next time the shop opens.
                 int cost = Utility.GetRandom(1, 100);
-                tg.AddChild(new Paragraph(Anchor.AutoInline, 300,
+                trinketRow.AddChild(new Paragraph(Anchor.AutoInline, 300,
                                 $"{trinket.Name}, {trinket.Description}, ${cost}"));
-                tg.AddChild(new Image(Anchor.AutoInline,
+                trinketRow.AddChild(new Image(Anchor.AutoInline,
                                       new Vector2(120, 177),
                                       new TextureRegion(_decked.ArtManager.GetTexture($"images/{trinket.Icon}"), 0, 0, 240, 354)));
 
-                tg.AddChild(new Group(Anchor.AutoInline, new Vector2(50, 50), true));
-                tg.AddChild(
+                trinketRow.AddChild(new Group(Anchor.AutoInline, new Vector2(50, 50), true));
+                trinketRow.AddChild(
                         new Button(
                             Anchor.AutoInline,
                             new Vector2(100, 50),
@@ -1100,7 +1099,7 @@ new Vector2(60, 60),
 
                         }
                     );
-                trinketPanel.AddChild(tg);
+                trinketPanel.AddChild(trinketRow);
             }
             
             shopGroup.AddChild(cardPanel);
@@ -1193,11 +1192,10 @@ new Vector2(60, 60),
                 dialog.AddChild(new Group(Anchor.AutoInline, new Vector2(30, 2), true));
                 // The other speaker always uses the brawler portrait, mirrored so it faces the
                 // text.
-                Image testCharacter = new Image(Anchor.AutoInline, new Vector2(60, 60), new TextureRegion(_decked.ArtManager.GetTexture("images/brawler")))
+                dialog.AddChild(new Image(Anchor.AutoInline, new Vector2(60, 60), new TextureRegion(_decked.ArtManager.GetTexture("images/brawler")))
                 {
                     ImageEffects = SpriteEffects.FlipHorizontally
-                };
-                dialog.AddChild(testCharacter);
+                });
             }
             return dialog;
         }
@@ -1284,14 +1282,14 @@ new Vector2(60, 60),
             }
 
             List<CardDetail> cards = new List<CardDetail>();
-            GameManager gamedata = Singleton<GameManager>.Get();
+            GameManager gameManager = Singleton<GameManager>.Get();
             for (int i = 0; i < numberOfCards; i++) {
                 
                 // Reward cards come from the player character's non-starting cards plus every card
                 // whose deck type is Any.
                 List<Charactercard> charactercards = 
-                    gamedata.Data.Characters.
-                    Single(p => gamedata.PlayerData.CurrentRun.PlayerType.ToString().Equals(p.Name)).
+                    gameManager.Data.Characters.
+                    Single(p => gameManager.PlayerData.CurrentRun.PlayerType.ToString().Equals(p.Name)).
                     CharacterCards.
                     Where(p => p.IsStartingCard == false).
                     ToList();
@@ -1332,7 +1330,7 @@ new Vector2(60, 60),
             // fight's starting health, all while this screen is being built.
             Singleton<GameManager>.Get().PlayerData.CurrentRun.DefeatedEnemies.AddRange(_decked.EntityManager.GetEnemies(Singleton<GameManager>.Get().Fighter).Select(p => p.CharacterName));
             Singleton<GameManager>.Get().PlayerData.CurrentRun.PreFightPlayerHealth = Singleton<GameManager>.Get().Fighter.CurrentHealth;
-            Statistics stats = gamedata.PlayerData.CurrentRun.CurrentStats;
+            Statistics stats = gameManager.PlayerData.CurrentRun.CurrentStats;
             // The battle counter goes up once per victory screen built.
             stats.Battles++;
             panel.AddChild(new Button(
