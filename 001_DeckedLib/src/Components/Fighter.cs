@@ -689,9 +689,7 @@ namespace Decked.Lib.Components
 
             // The enemy's next card is taken from its hand and becomes the card it plays and
             // shows.
-            CardDetail nextCard = Hand.GetNextEnemyCard();
-
-            currentCard = nextCard;
+            currentCard = Hand.GetNextEnemyCard();
 
             Microsoft.Xna.Framework.Color imageColor = Microsoft.Xna.Framework.Color.White;
             string imageName = "images/dodging";

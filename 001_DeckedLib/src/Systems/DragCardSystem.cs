@@ -157,21 +157,21 @@ namespace Decked.Lib.Systems
 
         public void ProcessDropped()
         {
-            Entity droppedOnEntity = _game.World.EntityManager.GetEntity(_dragEntityId);
-            SpatialDetails spatialDetails = droppedOnEntity.GetComponent<SpatialDetails>();
-            Draggable draggable = droppedOnEntity.GetComponent<Draggable>();
-            CardDetail cardDetail = droppedOnEntity.GetComponent<CardDetail>();
+            Entity droppedEntity = _game.World.EntityManager.GetEntity(_dragEntityId);
+            SpatialDetails spatialDetails = droppedEntity.GetComponent<SpatialDetails>();
+            Draggable draggable = droppedEntity.GetComponent<Draggable>();
+            CardDetail cardDetail = droppedEntity.GetComponent<CardDetail>();
             if (draggable.State == DragStates.Dropped)
             {
                 for (int i = 0; i < _entities.Count; i++)
                 {
                     Entity entity = _entities[i];
-                    SpatialDetails tempspatialDetails = entity.GetComponent<SpatialDetails>();
+                    SpatialDetails targetSpatialDetails = entity.GetComponent<SpatialDetails>();
                     DropTarget dropTarget = entity.GetComponent<DropTarget>();
                     Fighter fighter = entity.GetComponent<Fighter>();
                     if (dropTarget != null)
                     {
-                        if (tempspatialDetails.Rectangle.Intersects(spatialDetails.Rectangle))
+                        if (targetSpatialDetails.Rectangle.Intersects(spatialDetails.Rectangle))
                         {
                             if (_dragEntityId != -1)
                             {
@@ -186,7 +186,7 @@ namespace Decked.Lib.Systems
                                             if (!cardDetail.IsAttack())
                                             {
                                                 Singleton<GameManager>.Get().Fighter.TakeTurn(fighter, cardDetail);
-                                                droppedOnEntity.AddComponent(new Expired());
+                                                droppedEntity.AddComponent(new Expired());
                                             }
                                         }
                                     }
@@ -195,11 +195,11 @@ namespace Decked.Lib.Systems
                                     // fighters, while AllEnemies, Ally and AllAllies cards play on
                                     // any fighter, including the player, unless the card was
                                     // already played on the player above.
-                                    if (!droppedOnEntity.HasComponent<Expired>() && (!fighter.IsPlayer && cardDetail.Targets(TargetTypes.Enemy) ||
+                                    if (!droppedEntity.HasComponent<Expired>() && (!fighter.IsPlayer && cardDetail.Targets(TargetTypes.Enemy) ||
                                         cardDetail.Targets(TargetTypes.AllEnemies) || cardDetail.Targets(TargetTypes.Ally) || cardDetail.Targets(TargetTypes.AllAllies)))
                                     {
                                         Singleton<GameManager>.Get().Fighter.TakeTurn(fighter, cardDetail);
-                                        droppedOnEntity.AddComponent(new Expired());
+                                        droppedEntity.AddComponent(new Expired());
                                     }
                                 }
                                 else
@@ -207,7 +207,7 @@ namespace Decked.Lib.Systems
                                     // Untargeted cards are played with a null target on whichever
                                     // drop target they overlap.
                                     Singleton<GameManager>.Get().Fighter.TakeTurn(null, cardDetail);
-                                    droppedOnEntity.AddComponent(new Expired());
+                                    droppedEntity.AddComponent(new Expired());
                                 }
                             }
                             else
@@ -331,7 +331,7 @@ namespace Decked.Lib.Systems
             var offsetRotationAmountX = 12;
             var maxCardDisplayWidth = totalCards * 72;
             var newCenterX = (maxCardDisplayWidth / 2) - cardCount * (maxCardDisplayWidth / totalCards);
-            var newCenterY = -offsetRotationAmountX / 2 + cardCount * offsetRotationAmountX / totalCards;
+            var rotation = -offsetRotationAmountX / 2 + cardCount * offsetRotationAmountX / totalCards;
             var outerAngle = 180 - (cardCount * (180 / totalCards));
             double angleInRadians = outerAngle * (float)Math.PI / -180f;
             double sinAngleX = distanceFromCenter * Math.Sin(angleInRadians);
@@ -339,7 +339,7 @@ namespace Decked.Lib.Systems
             {
                 X = centerX + newCenterX,
                 Y = (int)(dragParent.Y + (sinAngleX * 2)),
-                RotationX = -newCenterY
+                RotationX = -rotation
             };
         }
 

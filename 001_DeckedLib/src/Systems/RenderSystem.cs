@@ -793,7 +793,7 @@ internal class RenderSystem : ProcessingSystem {
             var rows = cardList.CardsToDraw.Count / 5;
             var barHeight = 618 / rows;
             var maxHeight = 618 - barHeight;
-            var percent = cardList.ScrollAmount > 0 ? cardList.ScrollAmount / (float) cardList.CardContentMaxHeight : 0;
+            var percent = cardList.ScrollAmount > 0 ? cardList.ScrollAmount / cardList.CardContentMaxHeight : 0;
 
             var offsetY = 100 + (int) (maxHeight * percent);
             cardList.ScrollBarRectangle = new Rectangle(1266, offsetY, 50, barHeight);

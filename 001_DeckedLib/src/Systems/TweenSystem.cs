@@ -23,10 +23,10 @@ namespace Decked.Lib.Systems
 
         public override void ProcessSystem()
         {
-            Bag<Entity> _entities = _game.World.EntityManager.GetEntities(Aspect.Empty().GetAll(typeof(Tweenable), typeof(SpatialDetails)));
+            Bag<Entity> entities = _game.World.EntityManager.GetEntities(Aspect.Empty().GetAll(typeof(Tweenable), typeof(SpatialDetails)));
             var gameTime = _game.GetGameTime();
 
-            foreach (var tweenedEntity in _entities)
+            foreach (var tweenedEntity in entities)
             {
                 var tweened = tweenedEntity.GetComponent<Tweenable>();
                 var spatialDetail = tweenedEntity.GetComponent<SpatialDetails>();

@@ -37,7 +37,7 @@ namespace Decked.Lib.Systems
 
             foreach (var entity in _entities)
             {
-                AnimatedBar healthBar = entity.GetComponent<AnimatedBar>();
+                AnimatedBar animatedBar = entity.GetComponent<AnimatedBar>();
                 Button button = entity.GetComponent<Button>();
                 SpatialDetails spatialDetails = entity.GetComponent<SpatialDetails>();
                 CheckBox checkBox = entity.GetComponent<CheckBox>();
@@ -59,8 +59,8 @@ namespace Decked.Lib.Systems
                 /*******************/
                 /**Animated Bars**/
                 /*****************/
-                if (healthBar != null)
-                    UpdateAnimatedBar(healthBar, gameTime);
+                if (animatedBar != null)
+                    UpdateAnimatedBar(animatedBar, gameTime);
 
                 /*************/
                 /**BUTTONS**/

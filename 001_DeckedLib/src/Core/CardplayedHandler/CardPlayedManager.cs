@@ -58,13 +58,13 @@ public class CardPlayedManager : ITurnSubjectManager {
     public void WriteBattleTurns() {
         try {
             if(_game.Debug) { 
-                var decker = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "decked");
+                var deckedFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "decked");
 
-                if(!Directory.Exists(decker)) {
-                    Directory.CreateDirectory(decker);
+                if(!Directory.Exists(deckedFolder)) {
+                    Directory.CreateDirectory(deckedFolder);
                 }
 
-                File.WriteAllText(Path.Combine(decker, $"decked_battleTurns_{DateTime.UtcNow.ToString("yyyy-MM-dd-HH-mm", CultureInfo.InvariantCulture)}.txt"),
+                File.WriteAllText(Path.Combine(deckedFolder, $"decked_battleTurns_{DateTime.UtcNow.ToString("yyyy-MM-dd-HH-mm", CultureInfo.InvariantCulture)}.txt"),
                     JsonConvert.SerializeObject(BattleTurns, new StringEnumConverter()));
             }
         } catch(Exception ex) {
