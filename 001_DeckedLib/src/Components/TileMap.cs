@@ -513,13 +513,13 @@ namespace Decked.Lib.Components
                 case Island.Left: cell = new Vector2(Utility.GetRandom(0, 50), Utility.GetRandom(0, Height)); break;
                 case Island.Right: cell = new Vector2(Utility.GetRandom((int)(Width * .8f), Width), Utility.GetRandom(0, Height)); break;
                 case Island.Center:
-                    var centerX = (float)Utility.GetWeightedRandom(new List<Distribution>
+                    var centerX = Utility.GetWeightedRandom(new List<Distribution>
                     {
                         new Distribution{Value = (int)(Width * .5f), Weight = 50},
                         new Distribution{Value = (int)(Width * .15f), Weight = 25},
                         new Distribution{Value = (int)(Width * .85f), Weight = 25}
                     });
-                    var centerY = (float)Utility.GetWeightedRandom(new List<Distribution>
+                    var centerY = Utility.GetWeightedRandom(new List<Distribution>
                     {
                         new Distribution{Value = (int)(Height * .5f), Weight = 50},
                         new Distribution{Value = (int)(Height * .15f), Weight = 25},
@@ -532,10 +532,10 @@ namespace Decked.Lib.Components
             for (var i = 0; i < _steps; i++)
             {
                 // GetRandom(1, 9) is expected to give values 1 to 8, one for each Direction value.
-                var largestPotentialValue = Utility.GetRandom(1, 9); // based on enum count
+                var directionValue = Utility.GetRandom(1, 9); // based on enum count
                 var potentialVector = new Vector2(0, 0);
 
-                switch ((Direction)largestPotentialValue)
+                switch ((Direction)directionValue)
                 {
                     case Direction.North: potentialVector = new Vector2(0, -1); break;
                     case Direction.South: potentialVector = new Vector2(0, 1); break;

@@ -113,8 +113,7 @@ namespace Decked.Lib.Core
             _content = content;
             GraphicsDevice = graphicsDevice;
             Singleton<GameManager>.Get().Data = content.Load<Data>("Data");
-            var credits = content.Load<Credits>("Credits");
-            Singleton<GameManager>.Get().Credits = credits.ToString();
+            Singleton<GameManager>.Get().Credits = content.Load<Credits>("Credits").ToString();
             Singleton<GameManager>.Get().LoadPlayerData();
         }
 
@@ -133,7 +132,7 @@ namespace Decked.Lib.Core
             // layout.
             var imageSize = 1;
             var spatial = new SpatialDetails { X = 0, Y = 0, Width = 120, Height = 177 };
-            var t = new TextFormatter();
+            var textFormatter = new TextFormatter();
 
             foreach (var cardDetail in cardsToStore)
             {
@@ -145,7 +144,7 @@ namespace Decked.Lib.Core
                 SpriteBatch.Begin();
                 GraphicsDevice.Clear(Color.Transparent);
 
-                var cardPlateSprite = ArtManager.GetTexture("images/" + cardDetail.Icon);
+                var cardIcon = ArtManager.GetTexture("images/" + cardDetail.Icon);
 
                 SpriteBatch.Draw(cardPlateImage, new Vector2(spatial.X, spatial.Y), new Rectangle(0, 0, cardPlateImage.Width, cardPlateImage.Height), cardDetail.CardColor, spatial.RotationX, Vector2.Zero, new Vector2(imageSize), SpriteEffects.None, 1.0f);
                 SpriteBatch.Draw(costIcon, new Vector2(spatial.X - (5 * imageSize), spatial.Y - (5 * imageSize)), null, playable ? Color.SpringGreen : Color.Red, spatial.RotationX, Vector2.Zero, new Vector2(imageSize * 0.85F), SpriteEffects.None, 1.0f);
@@ -153,7 +152,7 @@ namespace Decked.Lib.Core
                 SpriteBatch.Draw(blank, new Vector2(55 * imageSize + spatial.X, 85 * imageSize + spatial.Y), new Rectangle(0, 0, (145), (145)), new Color(20, 20, 20, 1), spatial.RotationX, new Vector2(0, 0), new Vector2(imageSize), SpriteEffects.None, 1.0f);
                 SpriteBatch.Draw(strengthIcon, new Vector2(5 * imageSize + spatial.X, 75 * imageSize + spatial.Y), null, cardDetail.ActionColor, spatial.RotationX, new Vector2(0, 0), new Vector2(imageSize), SpriteEffects.None, 1.0f);
                 SpriteBatch.Draw(blank, new Vector2(65 * imageSize + spatial.X, 10 * imageSize + spatial.Y), new Rectangle(0, 0, (150), (40)), new Color(20, 20, 20, 125), spatial.RotationX, new Vector2(0, 0), new Vector2(imageSize), SpriteEffects.None, 1.0f);
-                SpriteBatch.Draw(cardPlateSprite, new Vector2(58 * imageSize + spatial.X, 85 * imageSize + spatial.Y), null, Color.White, spatial.RotationX, new Vector2(0, 0), new Vector2(0.9F * imageSize), SpriteEffects.None, 1.0f);
+                SpriteBatch.Draw(cardIcon, new Vector2(58 * imageSize + spatial.X, 85 * imageSize + spatial.Y), null, Color.White, spatial.RotationX, new Vector2(0, 0), new Vector2(0.9F * imageSize), SpriteEffects.None, 1.0f);
 
                 var text = Misc.Utility.WrapText(cardDetail.Title.Trim(), font, 170);
                 var cardBonusValue = Math.Abs(cardDetail.CardActionsValue).ToString();
@@ -166,7 +165,7 @@ namespace Decked.Lib.Core
                 font.DrawString(SpriteBatch, cardBonusValue, new Vector2(spatial.X + (25 * imageSize), spatial.Y + 90 * imageSize), Color.White, spatial.RotationX, new Vector2(0, 0), 1.2F * imageSize, SpriteEffects.None, 1.0f);
 
                 //Get a formatted Tokenized string back
-                var tokString = t.Tokenize(font, cardDetail.ActionDetails, TextAlignment.Center);
+                var tokString = textFormatter.Tokenize(font, cardDetail.ActionDetails, TextAlignment.Center);
                 //Now split it up so that it fits into the desired width
                 tokString.Split(font, 300, imageSize, TextAlignment.Left);
                 //Draw the formatted text

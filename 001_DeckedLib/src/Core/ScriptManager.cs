@@ -38,8 +38,7 @@ public class ScriptManager : Singleton<ScriptManager>
     private void AddEnumToLua<T>() where T : Enum
     {
         var claseName = typeof(T).Name;
-        var list = Utility.GetEnumAsList<T>();
-        foreach (var item in list) _lua[$"{claseName}_{item}"] = item;
+        foreach (var item in Utility.GetEnumAsList<T>()) _lua[$"{claseName}_{item}"] = item;
     }
 
     /// <summary>

@@ -43,14 +43,12 @@ public class SoundManager : ISoundManager
     /// </summary>
     public void DoRandomVoice()
     {
-        var sfx = GetSound("music/Kyle_Ave");
-        sfx.Play();
+        GetSound("music/Kyle_Ave").Play();
     }
 
     public void PlaySound(string name)
     {
-        var sfx = GetSound(name);
-        sfx.Play();
+        GetSound(name).Play();
     }
 
     /// <summary>
@@ -58,8 +56,7 @@ public class SoundManager : ISoundManager
     /// </summary>
     public void PlayMusic(string name)
     {
-        var mySong = GetSong(name);
-        _musicInstance = mySong.CreateInstance();
+        _musicInstance = GetSong(name).CreateInstance();
         // The saved volume is on a 0-100 scale, so it is divided by 100; a value outside that
         // range plays at full volume.
         _musicInstance.Volume = Singleton<GameManager>.Get().PlayerData.PreferenceData?.BackgroundMusicVolume is > 100 or < 0f ? 1f : (Singleton<GameManager>.Get().PlayerData.PreferenceData?.BackgroundMusicVolume ?? 100f) / 100f;

@@ -84,11 +84,10 @@ namespace Decked.Lib.Quests
 				var data = GetData( questStep.DataPoint );
 
 				// The cast throws if a rule yields a non-boolean value.
-				var evaluatedQuestValidator =
+				questStep.IsStatisfied =
 					(bool)jsonLogicEvaluator.Apply(
 						json,
 						data );
-				questStep.IsStatisfied = evaluatedQuestValidator;
 			}
 
 			if ( quest.QuestSteps.All( p => p.IsStatisfied ) )
@@ -120,17 +119,17 @@ namespace Decked.Lib.Quests
 		{
 			var questDetails = GetQuestDetails( questGiver, questMessageType );
 
-			var messageCompleted =
+			var message =
 				questGiver.Dialog.Grammar.Flatten( $"#{questMessageType}#", questDetails );
 
 			// The grammar produced no text for this message type, so a visible marker string is
 			// returned instead of an empty message.
-			if ( String.IsNullOrEmpty( messageCompleted ) )
+			if ( String.IsNullOrEmpty( message ) )
 			{
 				return "ERROROROROROROROROOOROOROOR40404040404";
 			}
 
-			return messageCompleted;
+			return message;
 		}
 
 		Dictionary<string, string> GetQuestDetails(
